@@ -1,0 +1,136 @@
+using iText.Kernel.Events;
+using iText.Kernel.Pdf;
+using iText.Layout;
+using iText.Layout.Borders;
+using iText.Layout.Element;
+using iText.Layout.Properties;
+using Ixtenex.Asset.WebAPI.General;
+using System;
+using System.Data;
+using System.IO;
+using System.Web.Mvc;
+
+namespace Ixtenex.Asset.WebAPI.Controllers
+{
+    public class PDFGnerationController : Controller
+    {
+        ClassDB cdb = new ClassDB();
+        Log l = new Log();
+        public ActionResult Pdf(int iTransId, string UserName)
+        {
+            //create a memory stream and provide its reference to PdfWriter
+            MemoryStream ms = new MemoryStream();
+            PdfWriter writer = new PdfWriter(ms);
+            PdfDocument pdfDoc = new PdfDocument(writer);
+            Document doc = new Document(pdfDoc, iText.Kernel.Geom.PageSize.A4);
+            string errr = "";
+            try
+            {
+                doc.SetMargins(165, 35, 70, 35);
+
+                string _addressImagepath = this.Server.MapPath("~/Content/Img/Logo/Logo.png");
+                iText.Layout.Element.Image logoImage = new iText.Layout.Element.Image(iText.IO.Image.ImageDataFactory.Create(_addressImagepath));
+                logoImage.SetWidth(50);
+
+                int tId = Convert.ToInt16(Session["tId"]);
+                int Id = Convert.ToInt32(Session["Id"]);
+                DataTable dt = new DataTable();
+                System.Collections.Generic.List<System.Data.SqlClient.SqlParameter> arr = new System.Collections.Generic.List<System.Data.SqlClient.SqlParameter>();
+                arr.Add(new System.Data.SqlClient.SqlParameter("@tId", iTransId));
+                dt = cdb.GetDataTable("xsp_Rp_GettransReceiptHeader", System.Data.CommandType.StoredProcedure, arr);
+                if (dt.Rows.Count > 0)
+                {
+
+                    pdfDoc.AddEventHandler(PdfDocumentEvent.START_PAGE, new HeaderRecieptEventHandler(logoImage, "Goods Reciept", dt.Rows[0]["iDocNo"].ToString(), dt.Rows[0]["iDate"].ToString(), dt.Rows[0]["hcName"].ToString(), dt.Rows[0]["hpName"].ToString(), dt.Rows[0]["hsName"].ToString(), dt.Rows[0]["sNarration"].ToString()));
+                    pdfDoc.AddEventHandler(PdfDocumentEvent.END_PAGE, new FooterEventHandler(UserName));
+                    Style style = new Style().SetBackgroundColor(iText.Kernel.Colors.ColorConstants.LIGHT_GRAY).SetTextAlignment(TextAlignment.CENTER).SetBold();
+                    //creating table
+                    Table table = new Table(8).UseAllAvailableWidth();
+                    var chellE = new Cell().Add(new Paragraph("SlNo"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    chellE = new Cell().Add(new Paragraph("AssetName"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    chellE = new Cell().Add(new Paragraph("Quantity"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    chellE = new Cell().Add(new Paragraph("Rate"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    chellE = new Cell().Add(new Paragraph("Gross"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    chellE = new Cell().Add(new Paragraph("Vat"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    chellE = new Cell().Add(new Paragraph("Total"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    chellE = new Cell().Add(new Paragraph("PoNo"));
+                    table.AddHeaderCell(chellE.AddStyle(style));
+                    DataTable dt1 = new DataTable();
+                    System.Collections.Generic.List<System.Data.SqlClient.SqlParameter> arr1 = new System.Collections.Generic.List<System.Data.SqlClient.SqlParameter>();
+                    arr1.Add(new System.Data.SqlClient.SqlParameter("@tId", iTransId));
+                    dt = cdb.GetDataTable("xsp_Rp_GettransReceiptBody", System.Data.CommandType.StoredProcedure, arr1);
+                    int j = 0;
+                    double qty = 0;
+                    double total = 0;
+                    if (dt.Rows.Count > 0)
+                    {
+                        
+                        for (int i = 0; i < dt.Rows.Count; i++)
+                        {
+                            j = j + 1;
+                            chellE = new Cell().Add(new Paragraph(j.ToString()));
+                            table.AddCell(chellE);
+                            chellE = new Cell().Add(new Paragraph(dt.Rows[i]["sAssetName"].ToString()));
+                            table.AddCell(chellE);
+                            chellE = new Cell().Add(new Paragraph(dt.Rows[i]["fQty"].ToString()));
+                            table.AddCell(chellE);
+                            chellE = new Cell().Add(new Paragraph(dt.Rows[i]["fRate"].ToString()));
+                            table.AddCell(chellE);
+                            double Gross = Convert.ToDouble(dt.Rows[i]["fQty"]) * Convert.ToDouble(dt.Rows[i]["fRate"]);
+                            chellE = new Cell().Add(new Paragraph(Gross.ToString()));
+                            table.AddCell(chellE);
+                            chellE = new Cell().Add(new Paragraph(dt.Rows[i]["fVat"].ToString()));
+                            table.AddCell(chellE);
+                            double Amt = Gross + Convert.ToDouble(dt.Rows[i]["fVat"]);
+                            chellE = new Cell().Add(new Paragraph(Amt.ToString()));
+                            table.AddCell(chellE);
+                            chellE = new Cell().Add(new Paragraph(dt.Rows[i]["sPoNo"].ToString()));
+                            table.AddCell(chellE);
+                            qty += Convert.ToDouble(dt.Rows[i]["fQty"]);
+                            total += Amt;
+                        }
+
+                       
+                    }
+                    chellE = new Cell().Add(new Paragraph("")).SetBorder(Border.NO_BORDER);
+                    table.AddCell(chellE);
+                    chellE = new Cell().Add(new Paragraph("Total Quantity")).SetTextAlignment(TextAlignment.LEFT).SetBorder(Border.NO_BORDER).SetFontColor(iText.Kernel.Colors.ColorConstants.BLUE);
+                    table.AddCell(chellE);
+                    chellE = new Cell().Add(new Paragraph(qty.ToString())).SetTextAlignment(TextAlignment.LEFT).SetBorder(Border.NO_BORDER);
+                    table.AddCell(chellE);
+                    chellE = new Cell().Add(new Paragraph("")).SetBorder(Border.NO_BORDER);
+                    table.AddCell(chellE);
+                    chellE = new Cell(1,2).Add(new Paragraph("Net Amount")).SetTextAlignment(TextAlignment.LEFT).SetBorder(Border.NO_BORDER).SetFontColor(iText.Kernel.Colors.ColorConstants.BLUE);
+                    table.AddCell(chellE);
+                    chellE = new Cell(1, 2).Add(new Paragraph(total.ToString()+" AED")).SetTextAlignment(TextAlignment.LEFT).SetBorder(Border.NO_BORDER);
+                    table.AddCell(chellE);
+                    doc.Add(table);
+                    //write on close document  
+                    doc.Close();
+
+                    var bytes = ms.ToArray();
+                    ms = new MemoryStream();
+                    ms.Write(bytes, 0, bytes.Length);
+                    ms.Position = 0;
+                }
+            }
+            catch (Exception ex)
+            {
+                errr = ex.ToString();
+                var Action = this.ControllerContext.RouteData.Values["action"].ToString();
+                l.CreateLog(this.GetType().Name + "\n " + Action + "\n" + ex.ToString());
+
+                return Json("", JsonRequestBehavior.AllowGet);
+            }
+
+            return new FileStreamResult(ms, "application/pdf");
+        }
+    }
+}
