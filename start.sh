@@ -57,7 +57,8 @@ CONF
 if pgrep -x nginx >/dev/null; then nginx -s reload; else nginx; fi
 
 for i in $(seq 120); do
-  curl -s -o /dev/null -m 60 http://127.0.0.1:8080/ && { echo "Ixtenex Asset is up on http://127.0.0.1:8080/"; exit 0; }
+  code=$(curl -s -o /dev/null -w '%{http_code}' -m 60 http://127.0.0.1:8080/ || true)
+  case $code in 000|502|503|504) ;; *) echo "Ixtenex Asset is up on http://127.0.0.1:8080/"; exit 0 ;; esac
   sleep 1
 done
 echo "Ixtenex Asset did not answer on http://127.0.0.1:8080/" >&2

@@ -3,6 +3,8 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using iText.Kernel.Events;
+using iText.Kernel.Geom;
 using PdfSharp.Drawing;
 
 namespace iText.Kernel.Pdf
@@ -18,23 +20,20 @@ namespace iText.Kernel.Pdf
         internal readonly PdfSharp.Pdf.PdfDocument Doc = new PdfSharp.Pdf.PdfDocument();
         internal readonly List<PdfPage> Pages = new List<PdfPage>();
         readonly PdfWriter writer;
-        readonly List<KeyValuePair<string, Events.IEventHandler>> handlers = new List<KeyValuePair<string, Events.IEventHandler>>();
+        readonly List<(string Type, IEventHandler Handler)> handlers = new List<(string, IEventHandler)>();
         bool closed;
 
         public PdfDocument(PdfWriter writer) { this.writer = writer; Layout.Renderer.Fonts.Init(); }
 
-        public void AddEventHandler(string type, Events.IEventHandler handler)
-        {
-            handlers.Add(new KeyValuePair<string, Events.IEventHandler>(type, handler));
-        }
+        public void AddEventHandler(string type, IEventHandler handler) => handlers.Add((type, handler));
 
-        public int GetPageNumber(PdfPage page) { return Pages.IndexOf(page) + 1; }
+        public int GetPageNumber(PdfPage page) => Pages.IndexOf(page) + 1;
 
-        internal PdfPage AddPage(Geom.PageSize size)
+        internal PdfPage AddPage(PageSize size)
         {
             var p = new PdfPage(this, Doc.AddPage(), size);
             Pages.Add(p);
-            Dispatch(Events.PdfDocumentEvent.START_PAGE, p);
+            Dispatch(PdfDocumentEvent.START_PAGE, p);
             return p;
         }
 
@@ -42,20 +41,20 @@ namespace iText.Kernel.Pdf
         {
             if (page.Ended) return;
             page.Ended = true;
-            Dispatch(Events.PdfDocumentEvent.END_PAGE, page);
+            Dispatch(PdfDocumentEvent.END_PAGE, page);
         }
 
         void Dispatch(string type, PdfPage page)
         {
             foreach (var h in handlers.ToArray())
-                if (h.Key == type) h.Value.HandleEvent(new Events.PdfDocumentEvent(type, page));
+                if (h.Type == type) h.Handler.HandleEvent(new PdfDocumentEvent(type, page));
         }
 
         public void Close()
         {
             if (closed) return;
             closed = true;
-            if (Pages.Count == 0) AddPage(Geom.PageSize.A4);
+            if (Pages.Count == 0) AddPage(PageSize.A4);
             foreach (var p in Pages.ToArray()) EndPage(p);
             foreach (var p in Pages) p.ReleaseGraphics();
             Doc.Save(writer.Stream, true);
@@ -67,23 +66,23 @@ namespace iText.Kernel.Pdf
         internal readonly PdfDocument Document;
         internal readonly PdfSharp.Pdf.PdfPage Page;
         internal bool Ended;
-        readonly Geom.Rectangle size;
+        readonly Rectangle size;
         XGraphics gfx;
 
-        internal PdfPage(PdfDocument doc, PdfSharp.Pdf.PdfPage page, Geom.Rectangle size)
+        internal PdfPage(PdfDocument doc, PdfSharp.Pdf.PdfPage page, Rectangle size)
         {
             Document = doc; Page = page; this.size = size;
             page.Width = XUnit.FromPoint(size.GetWidth());
             page.Height = XUnit.FromPoint(size.GetHeight());
         }
 
-        public Geom.Rectangle GetPageSize() { return size; }
+        public Rectangle GetPageSize() => size;
 
         // One drawing context per page, shared by the layout and the page-event canvases.
-        internal XGraphics Graphics { get { return gfx ?? (gfx = XGraphics.FromPdfPage(Page, XGraphicsPdfPageOptions.Append)); } }
+        internal XGraphics Graphics => gfx ?? (gfx = XGraphics.FromPdfPage(Page, XGraphicsPdfPageOptions.Append));
         internal void ReleaseGraphics() { if (gfx != null) { gfx.Dispose(); gfx = null; } }
         // iText measures from the bottom-left corner, PDFsharp from the top-left.
-        internal double Y(double itextY) { return size.GetHeight() - itextY; }
+        internal double Y(double itextY) => size.GetHeight() - itextY;
     }
 }
 
@@ -91,28 +90,20 @@ namespace iText.Kernel.Pdf.Canvas
 {
     public class PdfCanvas
     {
-        readonly PdfPage page;
-        readonly List<XPoint[]> lines = new List<XPoint[]>();
+        internal readonly PdfPage Page;
+        XGraphicsPath path = new XGraphicsPath();
         XPoint at;
         float lineWidth = 1;
 
-        public PdfCanvas(PdfPage page) { this.page = page; }
-        internal PdfPage Page { get { return page; } }
+        public PdfCanvas(PdfPage page) { Page = page; }
 
         public virtual PdfCanvas SetLineWidth(float lineWidth) { this.lineWidth = lineWidth; return this; }
-        public virtual PdfCanvas MoveTo(double x, double y) { at = new XPoint(x, page.Y(y)); return this; }
-        public virtual PdfCanvas LineTo(double x, double y)
-        {
-            var to = new XPoint(x, page.Y(y));
-            lines.Add(new[] { at, to });
-            at = to;
-            return this;
-        }
+        public virtual PdfCanvas MoveTo(double x, double y) { path.StartFigure(); at = new XPoint(x, Page.Y(y)); return this; }
+        public virtual PdfCanvas LineTo(double x, double y) { path.AddLine(at, at = new XPoint(x, Page.Y(y))); return this; }
         public virtual PdfCanvas Stroke()
         {
-            var pen = new XPen(XColors.Black, lineWidth);
-            foreach (var l in lines) page.Graphics.DrawLine(pen, l[0], l[1]);
-            lines.Clear();
+            Page.Graphics.DrawPath(new XPen(XColors.Black, lineWidth), path);
+            path = new XGraphicsPath();
             return this;
         }
         public virtual void Release() { }
@@ -138,8 +129,8 @@ namespace iText.Kernel.Events
         public const string END_PAGE = "EndPdfPage";
         readonly Pdf.PdfPage page;
         public PdfDocumentEvent(string type, Pdf.PdfPage page) : base(type) { this.page = page; }
-        public virtual Pdf.PdfDocument GetDocument() { return page.Document; }
-        public virtual Pdf.PdfPage GetPage() { return page; }
+        public virtual Pdf.PdfDocument GetDocument() => page.Document;
+        public virtual Pdf.PdfPage GetPage() => page;
     }
 }
 
@@ -149,12 +140,12 @@ namespace iText.Kernel.Geom
     {
         readonly float x, y, width, height;
         public Rectangle(float x, float y, float width, float height) { this.x = x; this.y = y; this.width = width; this.height = height; }
-        public virtual float GetWidth() { return width; }
-        public virtual float GetHeight() { return height; }
-        public virtual float GetLeft() { return x; }
-        public virtual float GetRight() { return x + width; }
-        public virtual float GetBottom() { return y; }
-        public virtual float GetTop() { return y + height; }
+        public virtual float GetWidth() => width;
+        public virtual float GetHeight() => height;
+        public virtual float GetLeft() => x;
+        public virtual float GetRight() => x + width;
+        public virtual float GetBottom() => y;
+        public virtual float GetTop() => y + height;
     }
 
     public class PageSize : Rectangle
@@ -192,13 +183,13 @@ namespace iText.IO.Image
         readonly byte[] bytes;
         XImage image;
         internal ImageData(byte[] bytes) { this.bytes = bytes; }
-        internal XImage X { get { return image ?? (image = XImage.FromStream(new MemoryStream(bytes))); } }
-        public virtual float GetWidth() { return X.PixelWidth; }
-        public virtual float GetHeight() { return X.PixelHeight; }
+        internal XImage X => image ?? (image = XImage.FromStream(new MemoryStream(bytes)));
+        public virtual float GetWidth() => X.PixelWidth;
+        public virtual float GetHeight() => X.PixelHeight;
     }
 
     public sealed class ImageDataFactory
     {
-        public static ImageData Create(string filename) { return new ImageData(File.ReadAllBytes(filename)); }
+        public static ImageData Create(string filename) => new ImageData(File.ReadAllBytes(filename));
     }
 }

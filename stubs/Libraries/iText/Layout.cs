@@ -25,15 +25,15 @@ namespace iText.Layout
             foreach (var s in Styles) if (s.TryGet(key, out value)) return true;
             return false;
         }
-        bool IProps.TryGet(string key, out object value) { return TryGet(key, out value); }
+        bool IProps.TryGet(string key, out object value) => TryGet(key, out value);
 
         T Set(string key, object value) { Props[key] = value; return (T)(object)this; }
-        public virtual T SetBackgroundColor(Color backgroundColor) { return Set("bg", backgroundColor); }
-        public virtual T SetFontColor(Color fontColor) { return Set("color", fontColor); }
-        public virtual T SetFontSize(float fontSize) { return Set("size", fontSize); }
-        public virtual T SetBold() { return Set("bold", true); }
-        public virtual T SetTextAlignment(TextAlignment? alignment) { return Set("align", alignment); }
-        public virtual T SetBorder(Border border) { return Set("border", border); }
+        public virtual T SetBackgroundColor(Color backgroundColor) => Set("bg", backgroundColor);
+        public virtual T SetFontColor(Color fontColor) => Set("color", fontColor);
+        public virtual T SetFontSize(float fontSize) => Set("size", fontSize);
+        public virtual T SetBold() => Set("bold", true);
+        public virtual T SetTextAlignment(TextAlignment? alignment) => Set("align", alignment);
+        public virtual T SetBorder(Border border) => Set("border", border);
     }
 
     public class Style : ElementPropertyContainer<Style> { }
@@ -43,21 +43,10 @@ namespace iText.Layout
         internal Area Area;
         internal abstract void Begin();
 
-        public virtual T Add(IBlockElement element)
-        {
-            Begin();
-            Area.Flow(element, this);
-            return (T)(object)this;
-        }
+        T Flow(IElement e) { Begin(); Area.Flow(e, this); return (T)(object)this; }
+        public virtual T Add(IBlockElement element) => Flow(element);
+        public virtual T Add(Image image) => Flow(image);
 
-        public virtual T Add(Image image)
-        {
-            Begin();
-            Area.Flow(image, this);
-            return (T)(object)this;
-        }
-
-        // y is the bottom of the text line, as with iText's default VerticalAlignment.BOTTOM.
         public virtual T ShowTextAligned(Paragraph p, float x, float y, TextAlignment? textAlign)
         {
             Begin();
@@ -148,10 +137,10 @@ namespace iText.Layout.Element
         public Image(IO.Image.ImageData img) { Data = img; }
         public virtual Image SetWidth(float width) { Width = width; return this; }
         public virtual Image SetFixedPosition(float left, float bottom) { FixedLeft = left; FixedBottom = bottom; return this; }
-        public virtual float GetImageWidth() { return Data.GetWidth(); }
-        public virtual float GetImageHeight() { return Data.GetHeight(); }
-        internal float DrawWidth { get { return Width ?? GetImageWidth(); } }
-        internal float DrawHeight { get { return DrawWidth * GetImageHeight() / GetImageWidth(); } }
+        public virtual float GetImageWidth() => Data.GetWidth();
+        public virtual float GetImageHeight() => Data.GetHeight();
+        internal float DrawWidth => Width ?? GetImageWidth();
+        internal float DrawHeight => DrawWidth * GetImageHeight() / GetImageWidth();
     }
 }
 

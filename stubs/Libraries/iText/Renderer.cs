@@ -18,35 +18,25 @@ namespace iText.Layout.Renderer
     // PDFsharp finds no system fonts on Linux: every family resolves to DejaVu Sans (fonts-dejavu-core).
     internal class Fonts : IFontResolver
     {
-        static readonly string[][] Files =
-        {
-            new[] { "/usr/share/fonts/truetype/dejavu/DejaVuSans.ttf", @"C:\Windows\Fonts\arial.ttf" },
-            new[] { "/usr/share/fonts/truetype/dejavu/DejaVuSans-Bold.ttf", @"C:\Windows\Fonts\arialbd.ttf" },
-        };
         static readonly Dictionary<string, XFont> cache = new Dictionary<string, XFont>();
-        static XGraphics measure;
+        static readonly XGraphics measure = XGraphics.CreateMeasureContext(new XSize(2000, 2000), XGraphicsUnit.Point, XPageDirection.Downwards);
 
         internal static void Init()
         {
-            lock (cache)
-                if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new Fonts();
+            lock (cache) if (GlobalFontSettings.FontResolver == null) GlobalFontSettings.FontResolver = new Fonts();
         }
 
-        public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic)
-        {
-            var files = Files[isBold ? 1 : 0];
-            return new FontResolverInfo(files.FirstOrDefault(File.Exists) ?? files[0]);
-        }
+        public FontResolverInfo ResolveTypeface(string familyName, bool isBold, bool isItalic) =>
+            new FontResolverInfo("/usr/share/fonts/truetype/dejavu/DejaVuSans" + (isBold ? "-Bold" : "") + ".ttf");
 
-        public byte[] GetFont(string faceName) { return File.ReadAllBytes(faceName); }
+        public byte[] GetFont(string faceName) => File.ReadAllBytes(faceName);
 
         internal static XFont Get(double size, bool bold)
         {
             lock (cache)
             {
                 var key = size + (bold ? "b" : "");
-                XFont f;
-                if (!cache.TryGetValue(key, out f))
+                if (!cache.TryGetValue(key, out var f))
                     cache[key] = f = new XFont("DejaVu Sans", size, bold ? XFontStyleEx.Bold : XFontStyleEx.Regular);
                 return f;
             }
@@ -54,22 +44,18 @@ namespace iText.Layout.Renderer
 
         internal static double Width(string s, XFont f)
         {
-            lock (cache)
-            {
-                if (measure == null) measure = XGraphics.CreateMeasureContext(new XSize(2000, 2000), XGraphicsUnit.Point, XPageDirection.Downwards);
-                return s.Length == 0 ? 0 : measure.MeasureString(s, f).Width;
-            }
+            lock (cache) return s.Length == 0 ? 0 : measure.MeasureString(s, f).Width;
         }
     }
 
-    // Resolved text properties of a paragraph: own value, then the enclosing cell, table and root.
+    // A paragraph's text with its properties resolved along the chain: own value, enclosing cell, table, root.
     internal class Text
     {
         internal XFont Font; internal XBrush Brush; internal TextAlignment Align; internal double Size;
         internal List<string> Lines;
-        internal double Height { get { return Lines.Count * Size * 1.35; } }
+        internal double Height => Lines.Count * Size * 1.35;
 
-        internal Text(string text, IEnumerable<IProps> chain)
+        internal Text(string text, params IProps[] chain)
         {
             Size = Get<float?>(chain, "size") ?? 12;
             Font = Fonts.Get(Size, Get<bool?>(chain, "bold") ?? false);
@@ -80,13 +66,12 @@ namespace iText.Layout.Renderer
 
         internal static T Get<T>(IEnumerable<IProps> chain, string key)
         {
-            object v;
-            foreach (var p in chain) if (p.TryGet(key, out v)) return (T)v;
+            foreach (var p in chain) if (p.TryGet(key, out var v)) return (T)v;
             return default(T);
         }
 
-        internal double Widest() { return Lines.Select(l => Fonts.Width(l, Font)).DefaultIfEmpty(0).Max(); }
-        internal double LongestWord() { return Lines.SelectMany(l => l.Split(' ')).Select(w => Fonts.Width(w, Font)).DefaultIfEmpty(0).Max(); }
+        internal double Widest() => Lines.Select(l => Fonts.Width(l, Font)).DefaultIfEmpty(0).Max();
+        internal double LongestWord() => Lines.SelectMany(l => l.Split(' ')).Select(w => Fonts.Width(w, Font)).DefaultIfEmpty(0).Max();
 
         // Greedy word wrap; a word wider than the line is cut between characters.
         internal void Wrap(double width)
@@ -98,9 +83,9 @@ namespace iText.Layout.Renderer
                 foreach (var word in para.Split(' '))
                 {
                     var w = word;
-                    var tryLine = line.Length == 0 ? w : line + " " + w;
-                    if (Fonts.Width(tryLine, Font) <= width) { line = tryLine; continue; }
-                    if (line.Length > 0) { result.Add(line); line = ""; }
+                    var joined = line.Length == 0 ? w : line + " " + w;
+                    if (Fonts.Width(joined, Font) <= width) { line = joined; continue; }
+                    if (line.Length > 0) result.Add(line);
                     while (w.Length > 1 && Fonts.Width(w, Font) > width)
                     {
                         int n = w.Length - 1;
@@ -115,28 +100,23 @@ namespace iText.Layout.Renderer
             Lines = result;
         }
 
-        // Draws the lines from the top of the box; the baseline sits about 1.02 em below the top of a 1.35 em line.
+        // Lines of 1.35 em; the baseline sits about 1.02 em below the top of a line.
         internal void Draw(XGraphics g, double x, double top, double width)
         {
-            foreach (var l in Lines) { DrawLine(g, l, x, top, width); top += Size * 1.35; }
-        }
-
-        internal void DrawLine(XGraphics g, string line, double x, double top, double width)
-        {
-            double w = Fonts.Width(line, Font);
-            double lx = Align == TextAlignment.CENTER ? x + (width - w) / 2 : Align == TextAlignment.RIGHT ? x + width - w : x;
-            g.DrawString(line, Font, Brush, lx, top + Size * 1.02, XStringFormats.BaseLineLeft);
+            foreach (var l in Lines)
+            {
+                double w = Fonts.Width(l, Font);
+                double lx = Align == TextAlignment.CENTER ? x + (width - w) / 2 : Align == TextAlignment.RIGHT ? x + width - w : x;
+                g.DrawString(l, Font, Brush, lx, top + Size * 1.02, XStringFormats.BaseLineLeft);
+                top += Size * 1.35;
+            }
         }
     }
 
-    // A laid-out cell in the table grid.
-    internal class Placed
-    {
-        internal Cell Cell; internal int R, C, RS, CS; internal List<Text> Texts; internal double H;
-    }
+    internal class Placed { internal Cell Cell; internal int R, C, RS, CS; internal List<Text> Texts; internal double H; }
 
-    // The space content flows into: the page area inside the margins (Document) or a fixed rectangle (Canvas).
-    // Coordinates are PDFsharp's (from the top of the page, downwards).
+    // Where content flows: the page inside the margins (Document, breaking to new pages) or a fixed
+    // rectangle (Canvas). Coordinates are PDFsharp's: from the top of the page, downwards.
     internal class Area
     {
         const double Pad = 2, ParaMargin = 4, BorderWidth = 0.5;
@@ -150,7 +130,7 @@ namespace iText.Layout.Renderer
             Page = page; this.left = left; this.top = top; this.width = width; this.bottom = bottom; this.next = next; y = top;
         }
 
-        XGraphics G { get { return Page.Graphics; } }
+        XGraphics G => Page.Graphics;
 
         bool Break()
         {
@@ -162,42 +142,26 @@ namespace iText.Layout.Renderer
 
         internal void Flow(IElement e, IProps root)
         {
-            var p = e as Paragraph;
-            if (p != null)
+            if (e is Paragraph p)   // laid out as a one-cell table without border or padding
             {
-                var t = new Text(p.Text, new[] { (IProps)p, root });
-                t.Wrap(width);
-                y += ParaMargin;
-                foreach (var line in t.Lines)
-                {
-                    if (y + t.Size * 1.35 > bottom && y > top) Break();
-                    t.DrawLine(G, line, left, y, width);
-                    y += t.Size * 1.35;
-                }
-                y += ParaMargin;
+                var t = new Table(1).UseAllAvailableWidth();
+                t.AddCell(new Cell().Add(p).SetBorder(null));
+                FlowTable(t, root, 0);
             }
-            var img = e as Image;
-            if (img != null)
+            else if (e is Table table) FlowTable(table, root, Pad);
+            else if (e is Image img)   // at its fixed position, else at the cursor
             {
-                if (img.FixedLeft.HasValue)
-                    G.DrawImage(img.Data.X, img.FixedLeft.Value, Page.Y(img.FixedBottom.Value) - img.DrawHeight, img.DrawWidth, img.DrawHeight);
-                else
-                {
-                    if (y + img.DrawHeight > bottom && y > top) Break();
-                    G.DrawImage(img.Data.X, left, y, img.DrawWidth, img.DrawHeight);
-                    y += img.DrawHeight;
-                }
+                double h = img.DrawHeight, iy = img.FixedLeft.HasValue ? Page.Y(img.FixedBottom.Value) - h : (y += h) - h;
+                G.DrawImage(img.Data.X, img.FixedLeft ?? left, iy, img.DrawWidth, h);
             }
-            var table = e as Table;
-            if (table != null) FlowTable(table, root);
         }
 
+        // y is the bottom of the last line (iText's default VerticalAlignment.BOTTOM); no wrapping.
         internal void ShowText(Paragraph p, IProps root, float x, float yBottom, TextAlignment align)
         {
-            var t = new Text(p.Text, new[] { (IProps)p, root }) { Align = align };
+            var t = new Text(p.Text, p, root) { Align = align };
             double w = t.Widest();
-            double lx = align == TextAlignment.CENTER ? x - w / 2 : align == TextAlignment.RIGHT ? x - w : x;
-            t.Draw(G, lx, Page.Y(yBottom) - t.Height, w);
+            t.Draw(G, align == TextAlignment.CENTER ? x - w / 2 : align == TextAlignment.RIGHT ? x - w : x, Page.Y(yBottom) - t.Height, w);
         }
 
         static List<Placed> Place(List<Cell> cells, int n, out int rows)
@@ -207,19 +171,15 @@ namespace iText.Layout.Renderer
             int r = 0, c = 0;
             foreach (var cell in cells)
             {
-                while (true)
+                for (; ; c++)
                 {
-                    while (taken.Count <= r) taken.Add(new bool[n]);
-                    if (c >= n) { r++; c = 0; continue; }
-                    if (taken[r][c]) { c++; continue; }
-                    break;
+                    if (c >= n) { r++; c = 0; }
+                    while (taken.Count < r + cell.Rowspan) taken.Add(new bool[n]);
+                    if (!taken[r][c]) break;
                 }
                 var p = new Placed { Cell = cell, R = r, C = c, RS = cell.Rowspan, CS = Math.Min(cell.Colspan, n - c) };
                 for (int i = r; i < r + p.RS; i++)
-                {
-                    while (taken.Count <= i) taken.Add(new bool[n]);
                     for (int j = c; j < c + p.CS; j++) taken[i][j] = true;
-                }
                 result.Add(p);
                 c += p.CS;
             }
@@ -227,55 +187,50 @@ namespace iText.Layout.Renderer
             return result;
         }
 
-        void FlowTable(Table t, IProps root)
+        void FlowTable(Table t, IProps root, double pad)
         {
-            int n = t.Columns, headRows, bodyRows;
-            var head = Place(t.Header, n, out headRows);
-            var body = Place(t.Body, n, out bodyRows);
+            int n = t.Columns;
+            var head = Place(t.Header, n, out int headRows);
+            var body = Place(t.Body, n, out int bodyRows);
             var all = head.Concat(body).ToList();
             foreach (var p in all)
-                p.Texts = p.Cell.Content.OfType<Paragraph>().Select(par => new Text(par.Text, new IProps[] { par, p.Cell, t, root })).ToList();
+                p.Texts = p.Cell.Content.OfType<Paragraph>().Select(par => new Text(par.Text, par, p.Cell, t, root)).ToList();
 
             // Column widths from the content: natural (unwrapped) and minimal (longest word) widths.
             double[] nat = new double[n], min = new double[n];
-            for (int i = 0; i < n; i++) nat[i] = min[i] = 2 * Pad + BorderWidth;
+            for (int i = 0; i < n; i++) nat[i] = min[i] = 2 * pad + BorderWidth;
             foreach (var p in all.Where(p => p.CS == 1))
                 foreach (var x in p.Texts)
                 {
-                    nat[p.C] = Math.Max(nat[p.C], x.Widest() + 2 * Pad + BorderWidth);
-                    min[p.C] = Math.Max(min[p.C], x.LongestWord() + 2 * Pad + BorderWidth);
+                    nat[p.C] = Math.Max(nat[p.C], x.Widest() + 2 * pad + BorderWidth);
+                    min[p.C] = Math.Max(min[p.C], x.LongestWord() + 2 * pad + BorderWidth);
                 }
             double sumNat = nat.Sum(), sumMin = min.Sum(), W = t.FullWidth ? width : Math.Min(width, sumNat);
-            var colW = new double[n];
-            for (int i = 0; i < n; i++)
-                colW[i] = sumNat <= W ? nat[i] + (W - sumNat) * nat[i] / sumNat
-                        : sumMin < W ? min[i] + (W - sumMin) * (nat[i] - min[i]) / (sumNat - sumMin)
-                        : W * min[i] / sumMin;
             var colX = new double[n + 1];
             colX[0] = left;
-            for (int i = 0; i < n; i++) colX[i + 1] = colX[i] + colW[i];
+            for (int i = 0; i < n; i++)
+                colX[i + 1] = colX[i] + (sumNat <= W ? nat[i] * W / sumNat
+                    : sumMin < W ? min[i] + (W - sumMin) * (nat[i] - min[i]) / (sumNat - sumMin)
+                    : W * min[i] / sumMin);
 
             foreach (var p in all)
             {
-                p.H = 2 * Pad;
-                foreach (var x in p.Texts) { x.Wrap(colX[p.C + p.CS] - colX[p.C] - 2 * Pad); p.H += x.Height + 2 * ParaMargin; }
+                p.H = 2 * pad;
+                foreach (var x in p.Texts) { x.Wrap(colX[p.C + p.CS] - colX[p.C] - 2 * pad); p.H += x.Height + 2 * ParaMargin; }
             }
             var headH = Heights(head, headRows);
             var bodyH = Heights(body, bodyRows);
 
-            DrawRows(head, headH, 0, headRows, colX);
-            bool fresh = true;
+            DrawRows(head, headH, 0, headRows, colX, pad);
+            double bodyTop = y;
             for (int r = 0; r < bodyRows;)
             {
-                // Rows joined by a rowspan stay on one page.
-                int end = r;
+                int end = r;   // rows joined by a rowspan stay on one page
                 for (int k = r; k <= end; k++)
                     foreach (var p in body.Where(p => p.R == k)) end = Math.Max(end, p.R + p.RS - 1);
-                double h = 0;
-                for (int k = r; k <= end; k++) h += bodyH[k];
-                if (y + h > bottom && !fresh && Break()) DrawRows(head, headH, 0, headRows, colX);
-                DrawRows(body, bodyH, r, end + 1, colX);
-                fresh = false;
+                double h = bodyH.Skip(r).Take(end + 1 - r).Sum();
+                if (y + h > bottom && y > bodyTop && Break()) { DrawRows(head, headH, 0, headRows, colX, pad); bodyTop = y; }
+                DrawRows(body, bodyH, r, end + 1, colX, pad);
                 r = end + 1;
             }
         }
@@ -290,14 +245,14 @@ namespace iText.Layout.Renderer
             }
             foreach (var p in cells.Where(p => p.RS > 1))
             {
-                double sum = 0;
-                for (int k = p.R; k < p.R + p.RS; k++) sum += h[k];
+                double sum = h.Skip(p.R).Take(p.RS).Sum();
                 if (sum < p.H) h[p.R + p.RS - 1] += p.H - sum;
             }
             return h;
         }
 
-        void DrawRows(List<Placed> cells, double[] h, int from, int to, double[] colX)
+        // Backgrounds, then borders (0.5 pt unless set to Border.NO_BORDER), then the text.
+        void DrawRows(List<Placed> cells, double[] h, int from, int to, double[] colX, double pad)
         {
             var rowY = new double[to - from + 1];
             rowY[0] = y;
@@ -308,21 +263,13 @@ namespace iText.Layout.Renderer
                 foreach (var p in band)
                 {
                     double x = colX[p.C], w = colX[p.C + p.CS] - x, top = rowY[p.R - from], ch = rowY[p.R - from + p.RS] - top;
-                    var cellProps = new IProps[] { p.Cell };
-                    if (pass == 0)
+                    IProps cell = p.Cell;
+                    if (pass == 0 && cell.TryGet("bg", out var bg) && bg != null) G.DrawRectangle(new XSolidBrush(((Color)bg).X), x, top, w, ch);
+                    if (pass == 1 && (!cell.TryGet("border", out var b) || b != null)) G.DrawRectangle(pen, x, top, w, ch);
+                    if (pass == 2)
                     {
-                        var bg = Text.Get<Color>(cellProps, "bg");
-                        if (bg != null) G.DrawRectangle(new XSolidBrush(bg.X), x, top, w, ch);
-                    }
-                    else if (pass == 1)
-                    {
-                        object b;
-                        if (!((IProps)p.Cell).TryGet("border", out b) || b != null) G.DrawRectangle(pen, x, top, w, ch);
-                    }
-                    else
-                    {
-                        double ty = top + Pad;
-                        foreach (var t in p.Texts) { t.Draw(G, x + Pad, ty + ParaMargin, w - 2 * Pad); ty += t.Height + 2 * ParaMargin; }
+                        double ty = top + pad;
+                        foreach (var t in p.Texts) { t.Draw(G, x + pad, ty + ParaMargin, w - 2 * pad); ty += t.Height + 2 * ParaMargin; }
                     }
                 }
             y = rowY[to - from];
