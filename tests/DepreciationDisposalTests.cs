@@ -1,6 +1,5 @@
 // Depreciation (document type 6) and disposal (document type 7), over HTTP.
 using System.Net;
-using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -8,23 +7,16 @@ namespace Ixtenex.Asset.Tests;
 
 public class DepreciationDisposalTests
 {
-    static async Task<int> Category()
-    {
-        var r = await Api.Post("Assets/PostAssetCategory", new { sName = Api.Unique("Cat"), sCode = Api.Unique("C"), bDepreciable = true, iUser = 1 });
-        Assert.Equal("Success", r.Status);
-        return int.Parse(r.Data);
-    }
+    static Task<int> Category() =>
+        Api.Id(Api.Post("Assets/PostAssetCategory", new { sName = Api.Unique("Cat"), sCode = Api.Unique("C"), bDepreciable = true, iUser = 1 }));
 
     // PostAsset takes a multipart form whose first field is the asset's JSON.
     static async Task<(int Id, string Code)> Asset(int category, double value, double scrap, double lifeYears, string purchased)
     {
         var code = Api.Unique("A");
-        var form = new MultipartFormDataContent { { JsonContent.Create(new {
-            sName = "Asset " + code, sCode = code, iAssetType = category, iPurchaseDate = purchased, fPurchaseValue = value,
-            fScrapValue = scrap, fLifePeriod = lifeYears, bDepreciable = true, iUser = 1 }), "asset" } };
-        var r = await Api.Http.PostAsync("Assets/PostAsset", form);
-        var data = (string)JsonNode.Parse(await r.Content.ReadAsStringAsync())["ResultData"];
-        return (int.Parse(data), code);
+        var id = await Api.Id(Api.PostAsset(new { sName = "Asset " + code, sCode = code, iAssetType = category, iPurchaseDate = purchased,
+            fPurchaseValue = value, fScrapValue = scrap, fLifePeriod = lifeYears, bDepreciable = true, iUser = 1 }));
+        return (id, code);
     }
 
     static Task<Reply> Depreciate(int transId, int category, int month, int year) => Api.Post("Assets/PostDepreciation",

@@ -13,12 +13,7 @@ public class MastersTests
     static async Task<Reply> SaveMaster(int master, string code, string name = null, int id = 0) =>
         await Api.Post("Assets/PostMaster", new { iMaster = master, iId = id, sName = name ?? "Name " + code, sCode = code, sAltName = "alt", iUser = 1 });
 
-    static async Task<int> Saved(Task<Reply> save)
-    {
-        var r = await save;
-        Assert.True(r.Status == "Success", r.Message);
-        return int.Parse(r.Data);
-    }
+    static Task<int> Saved(Task<Reply> save) => Api.Id(save);
 
     static async Task<JsonNode> Details(int id, int master)
     {
@@ -59,7 +54,7 @@ public class MastersTests
 
         var dup = await SaveMaster(25, code);
         Assert.Equal(("Failure", "Code Already Exist"), (dup.Status, dup.Message));
-        var other = await Saved(SaveMaster(25, Api.Unique("D")));
+        var other = await Api.Master(25);
         Assert.Equal("Code Already Exist", (await SaveMaster(25, code, "x", other)).Message);
         // the same code in another master is fine
         await Saved(SaveMaster(13, code));
@@ -71,9 +66,9 @@ public class MastersTests
     [Fact]
     public async Task Dedicated_saves_keep_their_own_fields()
     {
-        var company = await Saved(SaveMaster(14, Api.Unique("C")));
-        var location = await Saved(SaveMaster(10, Api.Unique("L")));
-        var floor = await Saved(SaveMaster(11, Api.Unique("F")));
+        var company = await Api.Master(14);
+        var location = await Api.Master(10);
+        var floor = await Api.Master(11);
         var building = await Saved(Api.Post("Assets/PostBuilding", new { iId = 0, sName = "B", sCode = Api.Unique("B"), iUser = 1, iLocation = location }));
         Assert.Equal(location, (int)(await Details(building, 12))["iLocation"]);
         var room = await Saved(Api.Post("Assets/PostRoom", new { iId = 0, sName = "R", sCode = Api.Unique("R"), iUser = 1, iBuilding = building, iFloor = floor }));
@@ -100,22 +95,16 @@ public class MastersTests
     [Fact]
     public async Task PostAsset_saves_the_uploaded_image_and_the_asset()
     {
-        var company = await Saved(SaveMaster(14, Api.Unique("C")));
+        var company = await Api.Master(14);
         var code = Api.Unique("FA");
         var file = Api.Unique("img") + ".png";
-        var json = System.Text.Json.JsonSerializer.Serialize(new { iId = 0, sName = "Laptop " + code, sCode = code, iCompany = company, iPurchaseDate = "2024-03-05",
-            fPurchaseValue = 1500.5, sImagePath = file, bDepreciable = true, iUser = 1, fLifePeriod = 5, iAssetAc = 0, fQty = 2, sInvNo = "INV-1" });
-        using var form = new MultipartFormDataContent
-        {
-            { new StringContent(json), "data" },
-            { new ByteArrayContent(new byte[] { 137, 80, 78, 71, 1, 2, 3 }), "image", file }
-        };
-        var reply = await Api.Http.PostAsync("Assets/PostAsset", form);
-        var body = JsonNode.Parse(await reply.Content.ReadAsStringAsync());
-        Assert.Equal("Inserted successfully", (string)body["MessageDescription"]);
+        var reply = await Api.PostAsset(new { iId = 0, sName = "Laptop " + code, sCode = code, iCompany = company, iPurchaseDate = "2024-03-05",
+            fPurchaseValue = 1500.5, sImagePath = file, bDepreciable = true, iUser = 1, fLifePeriod = 5, iAssetAc = 0, fQty = 2, sInvNo = "INV-1" },
+            file, new byte[] { 137, 80, 78, 71, 1, 2, 3 });
+        Assert.Equal("Inserted successfully", reply.Message);
 
         Assert.True(File.Exists(Path.Combine(ImgPath(), "Asset", file)));
-        var a = await Details(int.Parse((string)body["ResultData"]), 5);
+        var a = await Details(int.Parse(reply.Data), 5);
         Assert.Equal(("Laptop " + code, "2024-03-05", 1500.5, 2.0, file, company),
             ((string)a["sName"], (string)a["dPurchaseDate"], (double)a["fPurchaseValue"], (double)a["fQty"], (string)a["sImagePath"], (int)a["iCompany"]));
 
@@ -128,9 +117,9 @@ public class MastersTests
     [Fact]
     public async Task DeleteMaster_refuses_rows_in_use_and_takes_a_list()
     {
-        var company = await Saved(SaveMaster(14, Api.Unique("C")));
+        var company = await Api.Master(14);
         var wh = await Saved(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "W", sCode = Api.Unique("W"), iUser = 1, iCompany = company }));
-        var other = await Saved(SaveMaster(14, Api.Unique("C")));
+        var other = await Api.Master(14);
         var refused = await Delete($"{other},{company}", 14);
         Assert.Equal(("Failure", "Can't Delete"), (refused.Status, refused.Message));
         Assert.Equal("Success", (await Api.Get($"Assets/GetMasterDetails?iId={other}&iMaster=14")).Status);

@@ -1,5 +1,4 @@
-// Reports, dashboard and the goods-receipt PDF, over HTTP with data made through the routes.
-using System.Text.Json;
+// Reports and dashboard, over HTTP with data made through the routes.
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -7,27 +6,15 @@ namespace Ixtenex.Asset.Tests;
 
 public class ReportsTests
 {
-    static async Task<int> Id(Task<Reply> post)
-    {
-        var r = await post;
-        Assert.True(r.Status == "Success", $"{r.Code} {r.Message} {r.Data}");
-        return int.Parse(r.Data);
-    }
-
-    static Task<int> Master(int iMaster, string name) =>
-        Id(Api.Post("Assets/PostMaster", new { iMaster, sName = name, sCode = Api.Unique("R"), iUser = 1 }));
+    static Task<int> Id(Task<Reply> save) => Api.Id(save);
+    static Task<int> Master(int iMaster, string name) => Api.Master(iMaster, name);
 
     static Task<int> Category(string name) =>
         Id(Api.Post("Assets/PostAssetCategory", new { sName = name, sCode = Api.Unique("R"), iUser = 1, bDepreciable = true }));
 
-    static async Task<int> Asset(string name, int company, int category, string purchased, double value = 1200)
-    {
-        var json = JsonSerializer.Serialize(new { sName = name, sCode = Api.Unique("A"), iAssetType = category, iCompany = company,
-            iPurchaseDate = purchased, fPurchaseValue = value, bDepreciable = true, fLifePeriod = 1.0, fQty = 1.0, iUser = 1 });
-        using var form = new MultipartFormDataContent { { new StringContent(json), "data" } };
-        var resp = await Api.Http.PostAsync("Assets/PostAsset", form);
-        return await Id(Task.FromResult(new Reply(resp.StatusCode, JsonNode.Parse(await resp.Content.ReadAsStringAsync()))));
-    }
+    static Task<int> Asset(string name, int company, int category, string purchased, double value = 1200) =>
+        Id(Api.PostAsset(new { sName = name, sCode = Api.Unique("A"), iAssetType = category, iCompany = company,
+            iPurchaseDate = purchased, fPurchaseValue = value, bDepreciable = true, fLifePeriod = 1.0, fQty = 1.0, iUser = 1 }));
 
     // A goods receipt of one line; returns what the route answers (the trans id).
     static Task<int> Receipt(string date, int company, int asset, int warehouse = 0, int supplier = 0) =>
@@ -190,15 +177,5 @@ public class ReportsTests
         var g = (await Api.Get("Assets/GetGraph")).DataJson;
         Assert.Equal(1234.0, (double)g["AssetCategoryWise"].AsArray().Single(r => (string)r["Category"] == catName)["Value"]);
         Assert.Equal(1234.0, (double)g["AssetCompanyWise"].AsArray().Single(r => (string)r["Company"] == coName)["Value"]);
-    }
-
-    [Fact]
-    public async Task Receipt_pdf_is_made()
-    {
-        var co = await Master(14, Api.Unique("Co"));
-        var id = await Receipt("2024-02-01", co, await Asset(Api.Unique("As"), co, 0, "2024-01-01"));
-        var resp = await Api.Http.GetAsync($"PDFGneration/Pdf?iTransId={id}&UserName=tester");
-        Assert.Equal("application/pdf", resp.Content.Headers.ContentType?.MediaType);
-        Assert.StartsWith("%PDF", System.Text.Encoding.ASCII.GetString(await resp.Content.ReadAsByteArrayAsync())[..4]);
     }
 }

@@ -1,6 +1,5 @@
 // Documents 1-5 (receipt, issue, return, opening, transfer): saving, stock checks, navigation, delete and suspend, over HTTP.
 using System.Net;
-using System.Net.Http.Json;
 using System.Text.Json.Nodes;
 using Xunit;
 
@@ -8,18 +7,8 @@ namespace Ixtenex.Asset.Tests;
 
 public class TransactionsTests
 {
-    static async Task<int> Id(Task<Reply> call)
-    {
-        var r = await call;
-        Assert.True(r.Status == "Success", r.Message);
-        return int.Parse(r.Data);
-    }
-
-    static Task<int> Master(int master)
-    {
-        var code = Api.Unique("T");
-        return Id(Api.Post("Assets/PostMaster", new { iMaster = master, iId = 0, sName = "Name " + code, sCode = code, iUser = 1 }));
-    }
+    static Task<int> Id(Task<Reply> save) => Api.Id(save);
+    static Task<int> Master(int master) => Api.Master(master);
 
     // A company with two warehouses, and a fixed asset.
     static async Task<(int Co, int W1, int W2, int Asset)> Setup()
@@ -210,9 +199,8 @@ public class TransactionsTests
     {
         var cat = await Id(Api.Post("Assets/PostAssetCategory", new { sName = "Cat", sCode = Api.Unique("C"), bDepreciable = true, iUser = 1 }));
         var code = Api.Unique("A");
-        var form = new MultipartFormDataContent { { JsonContent.Create(new { sName = code, sCode = code, iAssetType = cat,
-            iPurchaseDate = "2024-01-05", fPurchaseValue = 1200.0, fLifePeriod = 1.0, bDepreciable = true, iUser = 1 }), "asset" } };
-        Assert.True((await Api.Http.PostAsync("Assets/PostAsset", form)).IsSuccessStatusCode);
+        await Id(Api.PostAsset(new { sName = code, sCode = code, iAssetType = cat,
+            iPurchaseDate = "2024-01-05", fPurchaseValue = 1200.0, fLifePeriod = 1.0, bDepreciable = true, iUser = 1 }));
         Task<int> Post(int month) => Id(Api.Post("Assets/PostDepreciation", new { iTransId = 0, iDate = $"2024-{month:00}-28",
             iAssetType = cat, iMonth = month, iYear = 2024, iUser = 1, sNarration = "t" }));
         var (jan, feb) = (await Post(1), await Post(2));
