@@ -119,5 +119,10 @@ public class DepreciationDisposalTests
         Assert.True(int.Parse(await Nav("Get_Top_TransDocNo?iDocType=7")) > docNo);
         var summary = (await Api.Get("Assets/GetTransSummary?iUserId=1&iType=7")).Body.AsArray();
         Assert.Equal(300, (double)summary.Single(s => (int)s["TransId"] == int.Parse(saved.Data))["Amount"]);
+
+        // disposed of entirely, the asset no longer depreciates
+        Assert.Equal(asset, (int)(await Api.Get($"Assets/LoadDepreciation?iAssetType={cat}&iMonth=3&iYear=2024")).DataJson[0]["iAsset"]);
+        Assert.Equal("Updated successfully", (await Dispose(int.Parse(saved.Data), 2)).Message);
+        Assert.Equal("No Data", (await Api.Get($"Assets/LoadDepreciation?iAssetType={cat}&iMonth=3&iYear=2024")).Message);
     }
 }

@@ -13,7 +13,6 @@ public class MastersTests
     static async Task<Reply> SaveMaster(int master, string code, string name = null, int id = 0) =>
         await Api.Post("Assets/PostMaster", new { iMaster = master, iId = id, sName = name ?? "Name " + code, sCode = code, sAltName = "alt", iUser = 1 });
 
-    static Task<int> Saved(Task<Reply> save) => Api.Id(save);
 
     static async Task<JsonNode> Details(int id, int master)
     {
@@ -30,7 +29,7 @@ public class MastersTests
         foreach (var m in Masters)
         {
             var code = Api.Unique("M");
-            var id = await Saved(SaveMaster(m, code));
+            var id = await Api.Id(SaveMaster(m, code));
             var summary = (await Api.Get($"Assets/GetMasterSummary?iUserId=1&iMaster={m}")).Body.AsArray();
             var row = summary.Single(x => (int)x["Id"] == id);
             Assert.Equal((code, "Name " + code, "alt"), ((string)row["Code"], (string)row["Name"], (string)row["AltName"]));
@@ -47,7 +46,7 @@ public class MastersTests
     public async Task PostMaster_updates_refuses_a_used_code_and_validates()
     {
         var code = Api.Unique("D");
-        var id = await Saved(SaveMaster(25, code));
+        var id = await Api.Id(SaveMaster(25, code));
         var upd = await SaveMaster(25, code, "Renamed", id);
         Assert.Equal(("Success", "Updated successfully", id.ToString()), (upd.Status, upd.Message, upd.Data));
         Assert.Equal("Renamed", (string)(await Details(id, 25))["sName"]);
@@ -57,7 +56,7 @@ public class MastersTests
         var other = await Api.Master(25);
         Assert.Equal("Code Already Exist", (await SaveMaster(25, code, "x", other)).Message);
         // the same code in another master is fine
-        await Saved(SaveMaster(13, code));
+        await Api.Id(SaveMaster(13, code));
 
         var empty = await SaveMaster(25, Api.Unique("D"), "");
         Assert.Equal(("Failure", "Name is required"), (empty.Status, empty.Message));
@@ -69,25 +68,25 @@ public class MastersTests
         var company = await Api.Master(14);
         var location = await Api.Master(10);
         var floor = await Api.Master(11);
-        var building = await Saved(Api.Post("Assets/PostBuilding", new { iId = 0, sName = "B", sCode = Api.Unique("B"), iUser = 1, iLocation = location }));
+        var building = await Api.Id(Api.Post("Assets/PostBuilding", new { iId = 0, sName = "B", sCode = Api.Unique("B"), iUser = 1, iLocation = location }));
         Assert.Equal(location, (int)(await Details(building, 12))["iLocation"]);
-        var room = await Saved(Api.Post("Assets/PostRoom", new { iId = 0, sName = "R", sCode = Api.Unique("R"), iUser = 1, iBuilding = building, iFloor = floor }));
+        var room = await Api.Id(Api.Post("Assets/PostRoom", new { iId = 0, sName = "R", sCode = Api.Unique("R"), iUser = 1, iBuilding = building, iFloor = floor }));
         var r = await Details(room, 9);
         Assert.Equal((building, floor), ((int)r["iBuilding"], (int)r["iFloor"]));
-        var cat = await Saved(Api.Post("Assets/PostAssetCategory", new { iId = 0, sName = "K", sCode = Api.Unique("K"), iUser = 1, bDepreciable = true }));
+        var cat = await Api.Id(Api.Post("Assets/PostAssetCategory", new { iId = 0, sName = "K", sCode = Api.Unique("K"), iUser = 1, bDepreciable = true }));
         Assert.True((bool)(await Details(cat, 6))["bDepreciable"]);
-        var acc = await Saved(Api.Post("Assets/PostAccount", new { iId = 0, sName = "A", sCode = Api.Unique("A"), iUser = 1, iAcType = 1, sCity = "Dubai", sMail = "a@b.c" }));
+        var acc = await Api.Id(Api.Post("Assets/PostAccount", new { iId = 0, sName = "A", sCode = Api.Unique("A"), iUser = 1, iAcType = 1, sCity = "Dubai", sMail = "a@b.c" }));
         var a = await Details(acc, 15);
         Assert.Equal((1, "Dubai", "a@b.c"), ((int)a["iAcType"], (string)a["sCity"], (string)a["sMailId"]));
-        var wh = await Saved(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "W", sCode = Api.Unique("W"), iUser = 1, iCompany = company }));
+        var wh = await Api.Id(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "W", sCode = Api.Unique("W"), iUser = 1, iCompany = company }));
         Assert.Equal(company, (int)(await Details(wh, 17))["iCompany"]);
 
         // PostProject sends no @iType: the update follows iId, and a base-set save through PostMaster keeps the company
         var pcode = Api.Unique("P");
-        var project = await Saved(Api.Post("Assets/PostProject", new { iId = 0, sName = "P", sCode = pcode, iUser = 1, iCompany = company }));
+        var project = await Api.Id(Api.Post("Assets/PostProject", new { iId = 0, sName = "P", sCode = pcode, iUser = 1, iCompany = company }));
         var upd = await Api.Post("Assets/PostProject", new { iId = project, sName = "P2", sCode = pcode, iUser = 1, iCompany = company });
         Assert.Equal(("Updated successfully", project.ToString()), (upd.Message, upd.Data));
-        await Saved(SaveMaster(16, pcode, "P3", project));
+        await Api.Id(SaveMaster(16, pcode, "P3", project));
         var p = await Details(project, 16);
         Assert.Equal(("P3", company), ((string)p["sName"], (int)p["iCompany"]));
     }
@@ -118,7 +117,7 @@ public class MastersTests
     public async Task DeleteMaster_refuses_rows_in_use_and_takes_a_list()
     {
         var company = await Api.Master(14);
-        var wh = await Saved(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "W", sCode = Api.Unique("W"), iUser = 1, iCompany = company }));
+        var wh = await Api.Id(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "W", sCode = Api.Unique("W"), iUser = 1, iCompany = company }));
         var other = await Api.Master(14);
         var refused = await Delete($"{other},{company}", 14);
         Assert.Equal(("Failure", "Can't Delete"), (refused.Status, refused.Message));
@@ -133,14 +132,14 @@ public class MastersTests
     public async Task Lookups_find_rows_by_search_text_type_and_company()
     {
         var tag = Api.Unique("Q");
-        var company = await Saved(SaveMaster(14, tag + "c1", "Co " + tag));
-        var company2 = await Saved(SaveMaster(14, tag + "c2"));
-        await Saved(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "Wh " + tag, sCode = tag + "w1", iUser = 1, iCompany = company }));
-        await Saved(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "Wh " + tag, sCode = tag + "w2", iUser = 1, iCompany = company2 }));
-        await Saved(Api.Post("Assets/PostProject", new { iId = 0, sName = "Pr " + tag, sCode = tag + "p1", iUser = 1, iCompany = company2 }));
-        await Saved(Api.Post("Assets/PostAccount", new { iId = 0, sName = "Sup " + tag, sCode = tag + "s1", iUser = 1, iAcType = 1 }));
-        await Saved(Api.Post("Assets/PostAccount", new { iId = 0, sName = "Acc " + tag, sCode = tag + "a1", iUser = 1, iAcType = 3 }));
-        await Saved(SaveMaster(10, tag + "l1", "Loc " + tag));
+        var company = await Api.Id(SaveMaster(14, tag + "c1", "Co " + tag));
+        var company2 = await Api.Id(SaveMaster(14, tag + "c2"));
+        await Api.Id(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "Wh " + tag, sCode = tag + "w1", iUser = 1, iCompany = company }));
+        await Api.Id(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "Wh " + tag, sCode = tag + "w2", iUser = 1, iCompany = company2 }));
+        await Api.Id(Api.Post("Assets/PostProject", new { iId = 0, sName = "Pr " + tag, sCode = tag + "p1", iUser = 1, iCompany = company2 }));
+        await Api.Id(Api.Post("Assets/PostAccount", new { iId = 0, sName = "Sup " + tag, sCode = tag + "s1", iUser = 1, iAcType = 1 }));
+        await Api.Id(Api.Post("Assets/PostAccount", new { iId = 0, sName = "Acc " + tag, sCode = tag + "a1", iUser = 1, iAcType = 3 }));
+        await Api.Id(SaveMaster(10, tag + "l1", "Loc " + tag));
 
         async Task<string[]> Codes(string route)
         {

@@ -6,19 +6,16 @@ namespace Ixtenex.Asset.Tests;
 
 public class ReportsTests
 {
-    static Task<int> Id(Task<Reply> save) => Api.Id(save);
-    static Task<int> Master(int iMaster, string name) => Api.Master(iMaster, name);
-
     static Task<int> Category(string name) =>
-        Id(Api.Post("Assets/PostAssetCategory", new { sName = name, sCode = Api.Unique("R"), iUser = 1, bDepreciable = true }));
+        Api.Id(Api.Post("Assets/PostAssetCategory", new { sName = name, sCode = Api.Unique("R"), iUser = 1, bDepreciable = true }));
 
     static Task<int> Asset(string name, int company, int category, string purchased, double value = 1200) =>
-        Id(Api.PostAsset(new { sName = name, sCode = Api.Unique("A"), iAssetType = category, iCompany = company,
+        Api.Id(Api.PostAsset(new { sName = name, sCode = Api.Unique("A"), iAssetType = category, iCompany = company,
             iPurchaseDate = purchased, fPurchaseValue = value, bDepreciable = true, fLifePeriod = 1.0, fQty = 1.0, iUser = 1 }));
 
     // A goods receipt of one line; returns what the route answers (the trans id).
     static Task<int> Receipt(string date, int company, int asset, int warehouse = 0, int supplier = 0) =>
-        Id(Api.Post("Assets/PostTrans", new { iDocType = 1, iDate = date, iAccount = supplier, iUser = 1, sNarration = "rpt",
+        Api.Id(Api.Post("Assets/PostTrans", new { iDocType = 1, iDate = date, iAccount = supplier, iUser = 1, sNarration = "rpt",
             TransBody = new[] { new { iFixedAsset = asset, iTag1 = company, iTag3 = warehouse, iApproved = 1, fQty = 2.0, fRate = 100.0,
                 fVat = 10.0, sName = "Line", sPoNo = "PO1" } } }));
 
@@ -38,8 +35,8 @@ public class ReportsTests
     [Fact]
     public async Task TransReport_lists_unsuspended_receipt_lines_by_supplier_and_date()
     {
-        var co = await Master(14, Api.Unique("Co"));
-        var sup = await Master(15, Api.Unique("Sup"));
+        var co = await Api.Master(14, Api.Unique("Co"));
+        var sup = await Api.Master(15, Api.Unique("Sup"));
         var asset = await Asset(Api.Unique("As"), co, 0, "2024-03-01");
         var id = await Receipt("2024-03-10", co, asset, 0, sup);
         var q = $"Assets/GetTransReport?FromDate=2024-03-01&ToDate=2024-03-31&iDocType=1&Companyid={co}";
@@ -56,8 +53,8 @@ public class ReportsTests
     [Fact]
     public async Task TransReport_other_types_and_register_follow_the_asset()
     {
-        var co = await Master(14, Api.Unique("Co"));
-        var (w1, w2, emp) = (await Master(17, Api.Unique("W")), await Master(17, Api.Unique("W")), await Master(13, Api.Unique("E")));
+        var co = await Api.Master(14, Api.Unique("Co"));
+        var (w1, w2, emp) = (await Api.Master(17, Api.Unique("W")), await Api.Master(17, Api.Unique("W")), await Api.Master(13, Api.Unique("E")));
         var asset = await Asset(Api.Unique("As"), co, 0, "2024-01-01");
         Assert.Equal("Success", (await Move(4, "2024-01-02", co, asset, w1, qty: 2)).Status);
         Assert.Equal("Success", (await Move(5, "2024-01-03", co, asset, w1, w2)).Status);
@@ -83,8 +80,8 @@ public class ReportsTests
     public async Task MasterReport_strips_and_removes_columns()
     {
         var coName = Api.Unique("Co");
-        var co = await Master(14, coName);
-        var wh = await Id(Api.Post("Assets/PostWarehouse", new { sName = Api.Unique("W"), sCode = Api.Unique("W"), iUser = 1, iCompany = co }));
+        var co = await Api.Master(14, coName);
+        var wh = await Api.Id(Api.Post("Assets/PostWarehouse", new { sName = Api.Unique("W"), sCode = Api.Unique("W"), iUser = 1, iCompany = co }));
         var cos = Rows(await Api.Get("Assets/GetMasterReport?iMaster=42"));
         Assert.Contains(cos, r => (string)r["Name"] == coName && r["Id"] == null);
         var w = Rows(await Api.Get("Assets/GetMasterReport?iMaster=49")).Single(r => (string)r["Company"] == coName);
@@ -94,7 +91,7 @@ public class ReportsTests
     [Fact]
     public async Task AssetMasterReport_filters_by_company_and_purchase_date()
     {
-        var co = await Master(14, Api.Unique("Co"));
+        var co = await Api.Master(14, Api.Unique("Co"));
         var name = Api.Unique("As");
         await Asset(name, co, 0, "2024-03-05", 750);
         var q = $"Assets/GetAssetMasterReport?Companyid={co}&ToDate=2024-12-31&FromDate=";
@@ -106,7 +103,7 @@ public class ReportsTests
     // A depreciable asset (1200, one year) depreciated for January 2024: 100.
     static async Task<(int co, int cat, int asset)> Depreciated()
     {
-        var co = await Master(14, Api.Unique("Co"));
+        var co = await Api.Master(14, Api.Unique("Co"));
         var cat = await Category(Api.Unique("Cat"));
         var asset = await Asset(Api.Unique("As"), co, cat, "2024-01-10");
         var r = await Api.Post("Assets/PostDepreciation", new { iDate = "2024-01-31", iAssetType = cat, iMonth = 1, iYear = 2024, iUser = 1 });
@@ -140,7 +137,7 @@ public class ReportsTests
     [Fact]
     public async Task AssetDisposalReport_lists_disposed_assets()
     {
-        var co = await Master(14, Api.Unique("Co"));
+        var co = await Api.Master(14, Api.Unique("Co"));
         var asset = await Asset(Api.Unique("As"), co, 0, "2024-01-10");
         await Receipt("2024-01-11", co, asset);
         var d = await Api.Post("Assets/PostDisposal", new { iDate = "2024-05-10", iCompany = co, iUser = 1, sNarration = "out",
@@ -164,7 +161,7 @@ public class ReportsTests
         }
         var before = await Counts();
         foreach (var t in new[] { "NewAsset", "TotalAsset", "NewGRN", "NewIssue", "NewReturn", "NewTransfer" }) Assert.Single(before[t].AsArray());
-        var co = await Master(14, Api.Unique("Co"));
+        var co = await Api.Master(14, Api.Unique("Co"));
         await Receipt(DateTime.Today.ToString("yyyy-MM-dd"), co, await Asset(Api.Unique("As"), co, 0, "2024-01-01"));
         Assert.True((int)(await Counts())["NewGRN"][0]["Count"] > (int)before["NewGRN"][0]["Count"]);
     }
@@ -173,7 +170,7 @@ public class ReportsTests
     public async Task Graph_sums_asset_value_by_category_and_company()
     {
         var (coName, catName) = (Api.Unique("Co"), Api.Unique("Cat"));
-        await Asset(Api.Unique("As"), await Master(14, coName), await Category(catName), "2024-01-01", 1234);
+        await Asset(Api.Unique("As"), await Api.Master(14, coName), await Category(catName), "2024-01-01", 1234);
         var g = (await Api.Get("Assets/GetGraph")).DataJson;
         Assert.Equal(1234.0, (double)g["AssetCategoryWise"].AsArray().Single(r => (string)r["Category"] == catName)["Value"]);
         Assert.Equal(1234.0, (double)g["AssetCompanyWise"].AsArray().Single(r => (string)r["Company"] == coName)["Value"]);

@@ -7,15 +7,12 @@ namespace Ixtenex.Asset.Tests;
 
 public class TransactionsTests
 {
-    static Task<int> Id(Task<Reply> save) => Api.Id(save);
-    static Task<int> Master(int master) => Api.Master(master);
-
     // A company with two warehouses, and a fixed asset.
     static async Task<(int Co, int W1, int W2, int Asset)> Setup()
     {
-        var co = await Master(14);
-        Task<int> Warehouse() => Id(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "W", sCode = Api.Unique("W"), iUser = 1, iCompany = co }));
-        return (co, await Warehouse(), await Warehouse(), await Master(5));
+        var co = await Api.Master(14);
+        Task<int> Warehouse() => Api.Id(Api.Post("Assets/PostWarehouse", new { iId = 0, sName = "W", sCode = Api.Unique("W"), iUser = 1, iCompany = co }));
+        return (co, await Warehouse(), await Warehouse(), await Api.Master(5));
     }
 
     static Task<Reply> Receipt(int id, int supplier, params object[] lines) => Api.Post("Assets/PostTrans",
@@ -43,8 +40,8 @@ public class TransactionsTests
     public async Task GoodsReceipt_SavedReadBackAndUpdated()
     {
         var (co, w1, w2, asset) = await Setup();
-        var other = await Master(5);
-        var supplier = await Master(15);
+        var other = await Api.Master(5);
+        var supplier = await Api.Master(15);
         var saved = await Receipt(0, supplier,
             new { iFixedAsset = asset, iTag1 = co, iTag3 = w1, fQty = 3.0, fRate = 10.0, iApproved = 1, sName = "one", sPoNo = "P1", fVat = 1.5 },
             new { iFixedAsset = other, iTag1 = co, iTag3 = w1, fQty = 5.0, fRate = 20.0, iApproved = 1, sName = "two", sPoNo = "P2", fVat = 2.0 });
@@ -84,20 +81,20 @@ public class TransactionsTests
     public async Task PurchaseOrderLine_PendingQuantityAndAssetLink()
     {
         var (co, w1, _, asset) = await Setup();
-        var supplier = await Master(15);
+        var supplier = await Api.Master(15);
         var po = Api.Unique("PO");
-        var order = await Id(Receipt(0, supplier, In(0, co, w1, 5, po)));
+        var order = await Api.Id(Receipt(0, supplier, In(0, co, w1, 5, po)));
         var line = (int)(await Details(order, 1))["Body"][0]["iTransDtId"];
         Task<Reply> Pending() => Api.Get($"Assets/PendingQtyChk?pono={po}&SupplierName=&iCompany={co}&iLinkId={line}");
 
         var found = Assert.Single((await Api.Get($"Assets/GetPendingPO_search?sId={supplier}&cId={co}&pId=0")).DataJson.AsArray());
         Assert.Equal(5, (double)found["fPendingQty"]);
-        await Id(Receipt(0, supplier, In(asset, co, w1, 2, po, line)));
+        await Api.Id(Receipt(0, supplier, In(asset, co, w1, 2, po, line)));
         var pending = await Pending();
         Assert.Equal("Available", pending.Message);
         Assert.Equal("3", (string)pending.DataJson);
 
-        await Id(Receipt(0, supplier, In(asset, co, w1, 3, po, line)));
+        await Api.Id(Receipt(0, supplier, In(asset, co, w1, 3, po, line)));
         Assert.Equal("No Pending Qty", (await Pending()).Message);
         Assert.Equal("No Data", (await Api.Get($"Assets/GetPendingPO_search?sId={supplier}&cId={co}&pId=0")).Message);
 
@@ -111,7 +108,7 @@ public class TransactionsTests
     public async Task Issue_LimitedToStockAndLockedByLaterDocuments()
     {
         var (co, w1, _, asset) = await Setup();
-        await Id(Receipt(0, 0, In(asset, co, w1, 5)));
+        await Api.Id(Receipt(0, 0, In(asset, co, w1, 5)));
         var issued = await Move(2, 0, Out(asset, co, w1, 3));
         Assert.Equal("Inserted Successfully", issued.Message);
         var id = int.Parse(issued.Data);
@@ -135,7 +132,7 @@ public class TransactionsTests
         // an update counts the stock without its own document; a later document on the asset locks it
         Assert.Equal("Updated Successfully", (await Move(2, id, Out(asset, co, w1, 5))).Message);
         Assert.Equal(0, await Stock(asset, w1));
-        await Id(Move(3, 0, Out(asset, co, w1, 1)));
+        await Api.Id(Move(3, 0, Out(asset, co, w1, 1)));
         var locked = await Move(2, id, Out(asset, co, w1, 4));
         Assert.Equal((HttpStatusCode.BadRequest, "Voucher have another transaction!!"), (locked.Code, locked.Message));
     }
@@ -144,8 +141,8 @@ public class TransactionsTests
     public async Task Transfer_MovesStockToTheDestination()
     {
         var (co, w1, w2, asset) = await Setup();
-        await Id(Receipt(0, 0, In(asset, co, w1, 4)));
-        var id = await Id(Move(5, 0, Out(asset, co, w1, 4, w2)));
+        await Api.Id(Receipt(0, 0, In(asset, co, w1, 4)));
+        var id = await Api.Id(Move(5, 0, Out(asset, co, w1, 4, w2)));
         var doc = await Details(id, 5);
         Assert.Equal(w2, (int)doc["Body"][0]["iTag7"]);
         Assert.Equal((0.0, 4.0), (await Stock(asset, w1), await Stock(asset, w2)));
@@ -157,8 +154,8 @@ public class TransactionsTests
     public async Task Navigation_TopPrevNextAndDocNoSearch()
     {
         var (co, w1, _, asset) = await Setup();
-        var first = await Id(Move(4, 0, Out(asset, co, w1, 1)));
-        var second = await Id(Move(4, 0, Out(asset, co, w1, 1)));
+        var first = await Api.Id(Move(4, 0, Out(asset, co, w1, 1)));
+        var second = await Api.Id(Move(4, 0, Out(asset, co, w1, 1)));
         int DocNo(JsonNode d) => (int)d["Header"][0]["iDocNo"];
         var (a, b) = (DocNo(await Details(first, 4)), DocNo(await Details(second, 4)));
         async Task<string> Nav(string q) => (string)(await Api.Get("Assets/" + q)).DataJson;
@@ -176,8 +173,8 @@ public class TransactionsTests
     public async Task DeleteAndSuspend_RefusedWhileALaterDocumentStandsOnTheLines()
     {
         var (co, w1, _, asset) = await Setup();
-        var receipt = await Id(Receipt(0, 0, In(asset, co, w1, 5)));
-        var issue = await Id(Move(2, 0, Out(asset, co, w1, 2)));
+        var receipt = await Api.Id(Receipt(0, 0, In(asset, co, w1, 5)));
+        var issue = await Api.Id(Move(2, 0, Out(asset, co, w1, 2)));
         Task<Reply> Act(string what, int id, int type) => Api.Get($"Assets/{what}Trans?iTransId={id}&iUserId=1&iDoctype={type}");
 
         var refused = await Act("Delete", receipt, 1);
@@ -197,11 +194,11 @@ public class TransactionsTests
     [Fact]
     public async Task Depreciation_DeleteRefusedWhileALaterPostingStands()
     {
-        var cat = await Id(Api.Post("Assets/PostAssetCategory", new { sName = "Cat", sCode = Api.Unique("C"), bDepreciable = true, iUser = 1 }));
+        var cat = await Api.Id(Api.Post("Assets/PostAssetCategory", new { sName = "Cat", sCode = Api.Unique("C"), bDepreciable = true, iUser = 1 }));
         var code = Api.Unique("A");
-        await Id(Api.PostAsset(new { sName = code, sCode = code, iAssetType = cat,
+        await Api.Id(Api.PostAsset(new { sName = code, sCode = code, iAssetType = cat,
             iPurchaseDate = "2024-01-05", fPurchaseValue = 1200.0, fLifePeriod = 1.0, bDepreciable = true, iUser = 1 }));
-        Task<int> Post(int month) => Id(Api.Post("Assets/PostDepreciation", new { iTransId = 0, iDate = $"2024-{month:00}-28",
+        Task<int> Post(int month) => Api.Id(Api.Post("Assets/PostDepreciation", new { iTransId = 0, iDate = $"2024-{month:00}-28",
             iAssetType = cat, iMonth = month, iYear = 2024, iUser = 1, sNarration = "t" }));
         var (jan, feb) = (await Post(1), await Post(2));
 

@@ -22,6 +22,10 @@ BEGIN
     WHERE d.iSuspended = 0 AND d.iTransId <> COALESCE(pTransId, 0) GROUP BY dd.iFixedAsset) p ON p.iFixedAsset = a.iId
   WHERE pMonth BETWEEN 1 AND 12 AND a.bDepreciable = 1 AND a.iAssetType = pAssetType AND a.fLifePeriod > 0
     AND a.dPurchaseDate <= LAST_DAY(dF) AND COALESCE(p.bThisMonth, 0) = 0
+    -- an asset disposed of before the month, with nothing of it left in stock, no longer depreciates
+    AND NOT (EXISTS (SELECT 1 FROM t_DisposalDetails dd JOIN t_Disposal x ON x.iTransId = dd.iTransId
+                     WHERE dd.iAsset = a.iId AND x.iSuspended = 0 AND x.iDate < dF)
+             AND COALESCE((SELECT SUM(s.fQty) FROM v_Stock s WHERE s.iAsset = a.iId), 0) <= 0)
   HAVING `value` > 0
   ORDER BY a.iId;
 END$$

@@ -2,7 +2,7 @@ using System.ComponentModel.DataAnnotations;
 
 namespace Ixtenex.Asset.WebAPI.Models
 {
-    // A master saved through PostMaster; iMaster picks it (Commonclass.MastersName).
+    // A master saved through PostMaster; iMaster picks it (Commonclass.MastersName). The dedicated saves extend it.
     public class InsMasterDetails
     {
         public int iMaster { get; set; }

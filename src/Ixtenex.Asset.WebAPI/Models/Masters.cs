@@ -1,54 +1,24 @@
-using System.ComponentModel.DataAnnotations;
-
 namespace Ixtenex.Asset.WebAPI.Models
 {
-    // The masters saved by their own Post* endpoints, with the fields those endpoints send beside name and code.
-    public class Room
+    // The masters saved by their own Post* endpoints: the fields those endpoints send beside name and code.
+    public class Room : InsMasterDetails
     {
-        public int iId { get; set; }
-        [Required(ErrorMessage = "Name is required")]
-        public string sName { get; set; }
-        [Required(ErrorMessage = "Code is required")]
-        public string sCode { get; set; }
-        public string sAltName { get; set; }
-        public int iUser { get; set; }
         public int iBuilding { get; set; }
         public int iFloor { get; set; }
     }
 
-    public class AssetCategory
+    public class AssetCategory : InsMasterDetails
     {
-        public int iId { get; set; }
-        [Required(ErrorMessage = "Name is required")]
-        public string sName { get; set; }
-        [Required(ErrorMessage = "Code is required")]
-        public string sCode { get; set; }
-        public string sAltName { get; set; }
-        public int iUser { get; set; }
         public bool bDepreciable { get; set; }
     }
 
-    public class Building
+    public class Building : InsMasterDetails
     {
-        public int iId { get; set; }
-        [Required(ErrorMessage = "Name is required")]
-        public string sName { get; set; }
-        [Required(ErrorMessage = "Code is required")]
-        public string sCode { get; set; }
-        public string sAltName { get; set; }
-        public int iUser { get; set; }
         public int iLocation { get; set; }
     }
 
-    public class Account
+    public class Account : InsMasterDetails
     {
-        public int iId { get; set; }
-        [Required(ErrorMessage = "Name is required")]
-        public string sName { get; set; }
-        [Required(ErrorMessage = "Code is required")]
-        public string sCode { get; set; }
-        public string sAltName { get; set; }
-        public int iUser { get; set; }
         public int iAcType { get; set; }
         public string sAddress1 { get; set; }
         public string sAddress2 { get; set; }
@@ -60,27 +30,13 @@ namespace Ixtenex.Asset.WebAPI.Models
         public string sTRNNo { get; set; }
     }
 
-    public class Project
+    public class Project : InsMasterDetails
     {
-        public int iId { get; set; }
-        [Required(ErrorMessage = "Name is required")]
-        public string sName { get; set; }
-        [Required(ErrorMessage = "Code is required")]
-        public string sCode { get; set; }
-        public string sAltName { get; set; }
-        public int iUser { get; set; }
         public int iCompany { get; set; }
     }
 
-    public class Warehouse
+    public class Warehouse : InsMasterDetails
     {
-        public int iId { get; set; }
-        [Required(ErrorMessage = "Name is required")]
-        public string sName { get; set; }
-        [Required(ErrorMessage = "Code is required")]
-        public string sCode { get; set; }
-        public string sAltName { get; set; }
-        public int iUser { get; set; }
         public int iCompany { get; set; }
     }
 }
