@@ -19,6 +19,11 @@ public class SecurityTests
         // "sa" is refused unless its password is the wsap setting
         var sa = await Api.Get("Assets/UserLogin?sLoginName=sa&sPassword=nope");
         Assert.Equal(("Failure", "Incorrect Username or Password"), (sa.Status, sa.Message));
+
+        var saOk = await Api.Get("Assets/UserLogin?sLoginName=sa&sPassword=Ixtenex@sa"); // Web.config's wsap
+        Assert.Equal("Success", saOk.Status);
+        Assert.Equal(2, (int)saOk.DataJson[0]["iId"]);
+        Assert.Equal("System Administrator", (string)saOk.DataJson[0]["sUserName"]);
     }
 
     [Fact]

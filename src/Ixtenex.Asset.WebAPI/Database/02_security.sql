@@ -2,12 +2,13 @@
 DELIMITER $$
 
 -- Always one row: the user's iId, or iId = -1 when the login name and password don't match an active user.
+-- The login sa matches on its name alone: its password is Web.config's wsap setting, which UserLogin checks.
 CREATE OR REPLACE PROCEDURE xsp_s_UserLogin(sLoginName VARCHAR(100), sPassword VARCHAR(100))
 BEGIN
   SELECT COALESCE(MAX(u.iId), -1) AS iId,
          IF(COUNT(u.iId) > 0, 'User Exists', 'Incorrect UserName or PassWord') AS UserExists,
          COALESCE(MAX(u.sUserName), 'Failed') AS sUserName, COALESCE(MAX(u.iRoleId), 0) AS iRoleId
-  FROM s_User u WHERE u.sLoginName = sLoginName AND u.sPassword = sPassword AND u.iStatus = 0;
+  FROM s_User u WHERE u.sLoginName = sLoginName AND (u.sPassword = sPassword OR u.sLoginName = 'sa') AND u.iStatus = 0;
 END$$
 
 CREATE OR REPLACE PROCEDURE xsp_GetMenus()
@@ -43,7 +44,8 @@ DELIMITER ;
 
 -- Seed: the administrator role and user, the menus (sub-menu ids are the iMaster / iMenu numbers the code uses) and buttons.
 INSERT IGNORE INTO s_Role (iId, sName) VALUES (1, 'Administrator');
-INSERT IGNORE INTO s_User (iId, sLoginName, sPassword, sUserName, iRoleId) VALUES (1, 'admin', 'admin@123', 'Administrator', 1);
+INSERT IGNORE INTO s_User (iId, sLoginName, sPassword, sUserName, iRoleId) VALUES (1, 'admin', 'admin@123', 'Administrator', 1),
+ (2, 'sa', '', 'System Administrator', 1);
 INSERT IGNORE INTO s_Menu (iId, sName, sUrl, iParent, iOrder) VALUES
  (1, 'Masters', NULL, 0, 1), (2, 'Transactions', NULL, 0, 2), (3, 'Reports', NULL, 0, 3), (4, 'Dashboard', 'dashboard', 0, 4),
  (5, 'Fixed Asset', 'fixed-asset', 1, 1), (6, 'Asset Category', 'asset-category', 1, 2), (39, 'Asset Sub Category', 'asset-sub-category', 1, 3),
