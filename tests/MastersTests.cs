@@ -103,6 +103,18 @@ public class MastersTests
         Assert.Equal("Inserted successfully", reply.Message);
 
         Assert.True(File.Exists(Path.Combine(ImgPath(), "Asset", file)));
+
+        // only images are stored, never over another file, and only with an asset that is saved
+        var doc = Api.Unique("doc") + ".txt";
+        var wrongType = await Api.PostAsset(new { sName = "Doc", sCode = Api.Unique("FA"), iUser = 1, sImagePath = doc }, doc, new byte[] { 1 });
+        Assert.Equal(("Failure", "Invalid file type"), (wrongType.Status, wrongType.Message));
+        var sameName = await Api.PostAsset(new { sName = "Other", sCode = Api.Unique("FA"), iUser = 1, sImagePath = file }, file, new byte[] { 9 });
+        Assert.Equal(("Failure", "File already exists"), (sameName.Status, sameName.Message));
+        Assert.Equal(new byte[] { 137, 80, 78, 71, 1, 2, 3 }, File.ReadAllBytes(Path.Combine(ImgPath(), "Asset", file)));
+        var other = Api.Unique("img") + ".jpg";
+        var refused = await Api.PostAsset(new { sName = "Copy", sCode = code, iUser = 1, sImagePath = other }, other, new byte[] { 9 });
+        Assert.Equal(("Failure", "Code Already Exist"), (refused.Status, refused.Message));
+        Assert.False(File.Exists(Path.Combine(ImgPath(), "Asset", other)) || File.Exists(Path.Combine(ImgPath(), "Asset", doc)));
         var a = await Details(int.Parse(reply.Data), 5);
         Assert.Equal(("Laptop " + code, "2024-03-05", 1500.5, 2.0, file, company),
             ((string)a["sName"], (string)a["dPurchaseDate"], (double)a["fPurchaseValue"], (double)a["fQty"], (string)a["sImagePath"], (int)a["iCompany"]));

@@ -5,25 +5,31 @@ namespace Ixtenex.Asset.Tests;
 // Login and the seeded administrator's menus (seed: src/Ixtenex.Asset.WebAPI/Database/02_security.sql).
 public class SecurityTests
 {
+    static Task<Reply> Login(string sLoginName, string sPassword) => Api.Post("Assets/UserLogin", new { sLoginName, sPassword });
+
     [Fact]
     public async Task Login_accepts_the_right_password_only()
     {
-        var ok = await Api.Get("Assets/UserLogin?sLoginName=admin&sPassword=admin@123");
+        var ok = await Login("admin", "admin@123");
         Assert.Equal("Success", ok.Status);
         Assert.Equal(1, (int)ok.DataJson[0]["iId"]);
         Assert.Equal("Administrator", (string)ok.DataJson[0]["sUserName"]);
 
-        var wrong = await Api.Get("Assets/UserLogin?sLoginName=admin&sPassword=nope");
+        var wrong = await Login("admin", "nope");
         Assert.Equal(("Failure", "Incorrect Username or Password"), (wrong.Status, wrong.Message));
 
         // "sa" is refused unless its password is the wsap setting
-        var sa = await Api.Get("Assets/UserLogin?sLoginName=sa&sPassword=nope");
+        var sa = await Login("sa", "nope");
         Assert.Equal(("Failure", "Incorrect Username or Password"), (sa.Status, sa.Message));
 
-        var saOk = await Api.Get("Assets/UserLogin?sLoginName=sa&sPassword=Ixtenex@sa"); // Web.config's wsap
+        var saOk = await Login("sa", "Ixtenex@sa"); // Web.config's wsap
         Assert.Equal("Success", saOk.Status);
         Assert.Equal(2, (int)saOk.DataJson[0]["iId"]);
         Assert.Equal("System Administrator", (string)saOk.DataJson[0]["sUserName"]);
+
+        // the password travels in the body only, never in a URL (where server and proxy logs keep it)
+        var inUrl = await Api.Get("Assets/UserLogin?sLoginName=admin&sPassword=admin@123");
+        Assert.Equal(System.Net.HttpStatusCode.MethodNotAllowed, inUrl.Code);
     }
 
     [Fact]

@@ -17,7 +17,7 @@ namespace Ixtenex.Asset.WebAPI.General
 
                 string FolderName = @"\Sang_Log_AssetWeb";
 
-                LogPath = Folderpath + FolderName + DateTime.Now.Date.ToString("yyyyMMddHH") + ".log";
+                LogPath = Folderpath + FolderName + DateTime.Now.ToString("yyyyMMddHH") + ".log";
 
                 FileInfo fileInfo = new FileInfo(LogPath + ".txt");
 

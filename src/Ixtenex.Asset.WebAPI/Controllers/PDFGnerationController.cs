@@ -120,6 +120,8 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     ms.Write(bytes, 0, bytes.Length);
                     ms.Position = 0;
                 }
+                else
+                    return HttpNotFound();
             }
             catch (Exception ex)
             {

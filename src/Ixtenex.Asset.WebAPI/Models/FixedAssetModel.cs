@@ -1,10 +1,14 @@
+using System.ComponentModel.DataAnnotations;
+
 namespace Ixtenex.Asset.WebAPI.Models
 {
     // The fixed asset sent by PostAsset as the first form field (JSON). Dates are 'yyyy-MM-dd' text.
     public class FixedAssetModel
     {
         public int iId { get; set; }
+        [Required(ErrorMessage = "Name is required")]
         public string sName { get; set; }
+        [Required(ErrorMessage = "Code is required")]
         public string sCode { get; set; }
         public string sAltName { get; set; }
         public string sBarcode { get; set; }

@@ -235,7 +235,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 response.MessageDescription = ex.Message;
                 responseMsg = Request.CreateResponse(HttpStatusCode.InternalServerError, response);
                 l.CreateLog(this.GetType().Name + "\nMethod:" + MethodBase.GetCurrentMethod().Name + " \n" + ex.ToString());
-                return Ok(responseMsg);
+                return ResponseMessage(responseMsg);
             }
         }
         [SwaggerOperation(Tags = new[] { "Transaction" })]
@@ -1108,6 +1108,10 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         }
                     }
                 }
+                response.Status = "Failure";
+                response.MessageDescription = "Error";
+                response.ResultData = "-1";
+                responseMsg = Request.CreateResponse(HttpStatusCode.BadRequest, response);
                 return responseMsg;
             }
             catch (Exception ex)

@@ -495,7 +495,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 ds.Tables.Add(dt2);
                 dt1.TableName = "AssetCategoryWise";
                 dt2.TableName = "AssetCompanyWise";
-                if (ds.Tables.Count > 0)
+                if (dt1.Rows.Count > 0 || dt2.Rows.Count > 0)
                 {
                     response.Status = "Success";
                     response.MessageDescription = "";

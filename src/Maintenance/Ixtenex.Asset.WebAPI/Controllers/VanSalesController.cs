@@ -34,12 +34,13 @@ namespace Ixtenex.Asset.WebAPI.Controllers
 
 
         [SwaggerOperation(Tags = new[] { "Security" })]
-        [HttpGet, Route("Assets/UserLogin")]
-        public HttpResponseMessage UserLogin(String sLoginName, String sPassword)
+        [HttpPost, Route("Assets/UserLogin")]
+        public HttpResponseMessage UserLogin(LoginModel obj)
         {
 
             try
             {
+                String sLoginName = obj.sLoginName, sPassword = obj.sPassword;
 
                 System.Data.DataTable dt = new System.Data.DataTable();
                 List<System.Data.SqlClient.SqlParameter> ls = new List<System.Data.SqlClient.SqlParameter>();
@@ -375,7 +376,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 response.MessageDescription = ex.Message;
                 responseMsg = Request.CreateResponse(HttpStatusCode.InternalServerError, response);
                 l.CreateLog(this.GetType().Name + "\nMethod:" + System.Reflection.MethodBase.GetCurrentMethod().Name + " \n" + ex.ToString());
-                return Ok(responseMsg);
+                return ResponseMessage(responseMsg);
             }
         }
 
@@ -475,9 +476,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
                 var httpRequest = HttpContext.Current.Request;
+                string path = ConfigurationManager.AppSettings["Imgpath"].ToString()+ "Asset/";
                 if (httpRequest.Files.Count > 0)
                 {
-                    string path = ConfigurationManager.AppSettings["Imgpath"].ToString()+ "Asset/";
                     if (!Directory.Exists(path))
                     {
                         Directory.CreateDirectory(path);
@@ -488,7 +489,14 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         if(httpRequest.Files[iFiles].FileName!="")
                         {
                             string filepath = path + Path.GetFileName(httpRequest.Files[iFiles].FileName);
-                            httpRequest.Files[iFiles].SaveAs(filepath);
+                            string ext = Path.GetExtension(filepath).ToLower();
+                            if ((ext != ".jpg" && ext != ".jpeg" && ext != ".png" && ext != ".gif" && ext != ".bmp") || File.Exists(filepath))
+                            {
+                                response.Status = "Failure";
+                                response.MessageDescription = File.Exists(filepath) ? "File already exists" : "Invalid file type";
+                                responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
+                                return responseMsg;
+                            }
 
                         }
                     }
@@ -504,6 +512,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 if (obj.iId > 0)
                     le = 2;
 
+                Validate(obj);
                 if (!ModelState.IsValid)
                 {
                     response.Status = "Failure";
@@ -568,6 +577,10 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 string s = "";
                 if (ir >= 0)
                 {
+                    // the images are stored only once the asset they belong to is saved
+                    for (int iFiles = 0; iFiles < httpRequest.Files.Count; iFiles++)
+                        if (httpRequest.Files[iFiles].FileName != "")
+                            httpRequest.Files[iFiles].SaveAs(path + Path.GetFileName(httpRequest.Files[iFiles].FileName));
                     if (obj.iId == 0)
                         s = "Inserted successfully";
                     else
@@ -1775,7 +1788,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 response.MessageDescription = ex.Message;
                 responseMsg = Request.CreateResponse(HttpStatusCode.InternalServerError, response);
                 l.CreateLog(this.GetType().Name + "\nMethod:" + System.Reflection.MethodBase.GetCurrentMethod().Name + " \n" + ex.ToString());
-                return Ok(responseMsg);
+                return ResponseMessage(responseMsg);
             }
         }
 
