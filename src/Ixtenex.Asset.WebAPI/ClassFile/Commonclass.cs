@@ -28,70 +28,70 @@ namespace Ixtenex.Asset.WebAPI.General
         }
         public string MastersName(int iMaster)
         {
-            var Type1 = "";
+            var masterName = "";
             if (iMaster == 5)
             {
-                Type1 = "FixedAsset";
+                masterName = "FixedAsset";
             }
             else if (iMaster == 6 || iMaster == 40)
             {
-                Type1 = "AssetCategory";
+                masterName = "AssetCategory";
             }
             else if (iMaster == 7 || iMaster == 43)
             {
-                Type1 = "Condition";
+                masterName = "Condition";
             }
             else if (iMaster == 8 || iMaster == 41)
             {
-                Type1 = "AllocationType";
+                masterName = "AllocationType";
             }
             else if (iMaster == 9 || iMaster == 51)
             {
-                Type1 = "Room";
+                masterName = "Room";
             }
             else if (iMaster == 10 || iMaster == 47)
             {
-                Type1 = "Location";
+                masterName = "Location";
             }
             else if (iMaster == 11 || iMaster == 46)
             {
-                Type1 = "Floor";
+                masterName = "Floor";
             }
             else if (iMaster == 12 || iMaster == 50)
             {
-                Type1 = "Building";
+                masterName = "Building";
             }
             else if (iMaster == 13 || iMaster == 45)
             {
-                Type1 = "Employee";
+                masterName = "Employee";
             }
             else if (iMaster == 14 || iMaster == 42)
             {
-                Type1 = "Company";
+                masterName = "Company";
             }
             else if (iMaster == 15 || iMaster == 37)
             {
-                Type1 = "Account";
+                masterName = "Account";
             }
             else if (iMaster == 16 || iMaster == 48)
             {
-                Type1 = "Project";
+                masterName = "Project";
             }
             else if (iMaster == 17 || iMaster == 49)
             {
-                Type1 = "Warehouse";
+                masterName = "Warehouse";
             }
             else if (iMaster == 25 || iMaster == 44)
             {
-                Type1 = "Department";
+                masterName = "Department";
             }
             else if (iMaster == 39 || iMaster == 52)
             {
-                Type1 = "AssetSubCategory";
+                masterName = "AssetSubCategory";
             }
 
 
-            return Type1;
+            return masterName;
         }
 
 

@@ -486,16 +486,16 @@ namespace Ixtenex.Asset.WebAPI.Controllers
         {
             try
             {
-                DataTable dt1 = new DataTable();
-                dt1 = cdb.GetDataTable("xsp_d_getAssetCategoryValue", CommandType.StoredProcedure, null);
-                DataTable dt2 = new DataTable();
-                dt2 = cdb.GetDataTable("xsp_d_getCompanyValue", CommandType.StoredProcedure, null);
+                DataTable dtCategory = new DataTable();
+                dtCategory = cdb.GetDataTable("xsp_d_getAssetCategoryValue", CommandType.StoredProcedure, null);
+                DataTable dtCompany = new DataTable();
+                dtCompany = cdb.GetDataTable("xsp_d_getCompanyValue", CommandType.StoredProcedure, null);
                 DataSet ds = new DataSet();
-                ds.Tables.Add(dt1);
-                ds.Tables.Add(dt2);
-                dt1.TableName = "AssetCategoryWise";
-                dt2.TableName = "AssetCompanyWise";
-                if (dt1.Rows.Count > 0 || dt2.Rows.Count > 0)
+                ds.Tables.Add(dtCategory);
+                ds.Tables.Add(dtCompany);
+                dtCategory.TableName = "AssetCategoryWise";
+                dtCompany.TableName = "AssetCompanyWise";
+                if (dtCategory.Rows.Count > 0 || dtCompany.Rows.Count > 0)
                 {
                     response.Status = "Success";
                     response.MessageDescription = "";

@@ -302,25 +302,25 @@ namespace Ixtenex.Asset.WebAPI.Controllers
 
                 DataTable dtt = new DataTable();
                 dtt = cdb.GetDataTable(_sqlCommand, CommandType.StoredProcedure, sqlParameters);
-                DataTable dtt1 = new DataTable();
-                dtt1 = cdb.GetDataTable(_sqlCommandDetails, CommandType.StoredProcedure, sqlParametersDetails);
-                if (dtt1.Columns.Contains("dFdate"))
+                DataTable dttBody = new DataTable();
+                dttBody = cdb.GetDataTable(_sqlCommandDetails, CommandType.StoredProcedure, sqlParametersDetails);
+                if (dttBody.Columns.Contains("dFdate"))
                 {
-                    DataColumn Col = dtt1.Columns["dFdate"];
+                    DataColumn Col = dttBody.Columns["dFdate"];
                     Col.ColumnName = "FromDate";
 
                 }
-                if (dtt1.Columns.Contains("dTdate"))
+                if (dttBody.Columns.Contains("dTdate"))
                 {
-                    DataColumn Col = dtt1.Columns["dTdate"];
+                    DataColumn Col = dttBody.Columns["dTdate"];
                     Col.ColumnName = "ToDate";
 
                 }
                 DataSet ds = new DataSet();
                 ds.Tables.Add(dtt);
-                ds.Tables.Add(dtt1);
+                ds.Tables.Add(dttBody);
                 dtt.TableName = "Header";
-                dtt1.TableName = "Body";
+                dttBody.TableName = "Body";
                 if (dtt.Rows.Count > 0)
                 {
                     response.Status = "Success";
@@ -701,17 +701,17 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 List<SqlParameter> sqlParameters = new List<SqlParameter>();
                 sqlParameters.Add(new SqlParameter("@tid", iId));
                 dtt = cdb.GetDataTable("xsp_t_Get_IssueHeader", CommandType.StoredProcedure, sqlParameters);
-                DataTable dtt1 = new DataTable();
+                DataTable dttBody = new DataTable();
                 List<SqlParameter> sqlParametersDetails = new List<SqlParameter>();
                 sqlParametersDetails.Add(new SqlParameter("@tid", iId));
 
-                dtt1 = cdb.GetDataTable("xsp_t_Gettrans_IssueBody", CommandType.StoredProcedure, sqlParametersDetails);
+                dttBody = cdb.GetDataTable("xsp_t_Gettrans_IssueBody", CommandType.StoredProcedure, sqlParametersDetails);
 
                 DataSet ds = new DataSet();
                 ds.Tables.Add(dtt);
-                ds.Tables.Add(dtt1);
+                ds.Tables.Add(dttBody);
                 dtt.TableName = "Header";
-                dtt1.TableName = "Body";
+                dttBody.TableName = "Body";
                 if (dtt.Rows.Count > 0)
                 {
                     response.Status = "Success";
@@ -854,15 +854,15 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     dt_t_TransInv_Type.Rows.Add(item.iTransDtId, obj.iTransId, item.fQty, 0);
                 }
 
-                DataTable dt_te_TransDetails_Type1 = new DataTable();
-                dt_te_TransDetails_Type1.Columns.Add("iTransDtId", typeof(int));
-                dt_te_TransDetails_Type1.Columns.Add("iTransId", typeof(int));
-                dt_te_TransDetails_Type1.Columns.Add("sRemarks", typeof(string));
-                dt_te_TransDetails_Type1.Columns.Add("iReturnDate", typeof(string));
+                DataTable dt_te_TransDetails1_Type = new DataTable();
+                dt_te_TransDetails1_Type.Columns.Add("iTransDtId", typeof(int));
+                dt_te_TransDetails1_Type.Columns.Add("iTransId", typeof(int));
+                dt_te_TransDetails1_Type.Columns.Add("sRemarks", typeof(string));
+                dt_te_TransDetails1_Type.Columns.Add("iReturnDate", typeof(string));
 
                 foreach (TransIssueBody item in obj.TransBody)
                 {
-                    dt_te_TransDetails_Type1.Rows.Add(item.iTransDtId, obj.iTransId, item.sRemarks, item.iReturnDate);
+                    dt_te_TransDetails1_Type.Rows.Add(item.iTransDtId, obj.iTransId, item.sRemarks, item.iReturnDate);
                 }
 
                 SqlParameter[] sqlParameters =
@@ -929,7 +929,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         Value = obj.iDocType
                     }
                 };
-                SqlParameter[] sqlParameters1 =
+                SqlParameter[] sqlParametersSave =
             {
                 new SqlParameter()
                 {
@@ -969,10 +969,10 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     Direction = ParameterDirection.Input,
                     ParameterName = "@t_te_TransDetails_Type",
                     TypeName = "[dbo].[t_te_TransDetails1_Type]",
-                    Value = dt_te_TransDetails_Type1
+                    Value = dt_te_TransDetails1_Type
                 }
             };
-                SqlParameter[] sqlParameters2 =
+                SqlParameter[] sqlParametersDeprChk =
             {
                 new SqlParameter()
                 {
@@ -1006,7 +1006,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 if (obj.iDocType == 2 || obj.iDocType == 5)
                 {
                     ds = cdb.GetDataSet("xsp_t_chk_Save_Quantity_React", CommandType.StoredProcedure, sqlParameters);
-                    string strMessage1 = "Quantity not available";
+                    string strMessage = "Quantity not available";
 
                     if (ds.Tables[0].Rows.Count == 0)
                     {
@@ -1014,28 +1014,28 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         {
                             ds = new DataSet();
                             ds = cdb.GetDataSet("xsp_t_Transaction_Save_Check", CommandType.StoredProcedure, sqlParametersTransChk);
-                            strMessage1 = "Voucher have another transaction!!";
+                            strMessage = "Voucher have another transaction!!";
                             if (ds.Tables[0].Rows.Count == 0)
                             {
                                 ds = new DataSet();
-                                ds = cdb.GetDataSet("xsp_t_Depreciation_Posting_Save_Check", CommandType.StoredProcedure, sqlParameters2);
-                                strMessage1 = "Voucher have another transaction!!";
+                                ds = cdb.GetDataSet("xsp_t_Depreciation_Posting_Save_Check", CommandType.StoredProcedure, sqlParametersDeprChk);
+                                strMessage = "Voucher have another transaction!!";
                                 if (ds.Tables[0].Rows.Count == 0)
                                 {
                                     ds = new DataSet();
-                                    ds = cdb.GetDataSet("xsp_t_Update" + sIssue, CommandType.StoredProcedure, sqlParameters1);
+                                    ds = cdb.GetDataSet("xsp_t_Update" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                                     if (ds.Tables[0].Rows.Count > 0)
                                     {
-                                        strMessage1 = "Updated Successfully";
+                                        strMessage = "Updated Successfully";
                                         response.Status = "Success";
-                                        response.MessageDescription = strMessage1;
+                                        response.MessageDescription = strMessage;
                                         response.ResultData = ds.Tables[0].Rows[0][0].ToString();
                                         return responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                                     }
                                     else
                                     {
                                         response.Status = "Failure";
-                                        response.MessageDescription = strMessage1;
+                                        response.MessageDescription = strMessage;
                                         response.ResultData = "-1";
                                         return responseMsg = Request.CreateResponse(HttpStatusCode.BadRequest, response);
                                     }
@@ -1043,7 +1043,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                 else
                                 {
                                     response.Status = "Failure";
-                                    response.MessageDescription = strMessage1;
+                                    response.MessageDescription = strMessage;
                                     response.ResultData = "-1";
                                     return responseMsg = Request.CreateResponse(HttpStatusCode.BadRequest, response);
                                 }
@@ -1051,7 +1051,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                             else
                             {
                                 response.Status = "Failure";
-                                response.MessageDescription = strMessage1;
+                                response.MessageDescription = strMessage;
                                 response.ResultData = "-1";
                                 return responseMsg = Request.CreateResponse(HttpStatusCode.BadRequest, response);
                             }
@@ -1059,12 +1059,12 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         else
                         {
                             ds = new DataSet();
-                            ds = cdb.GetDataSet("xsp_t_Add" + sIssue, CommandType.StoredProcedure, sqlParameters1);
+                            ds = cdb.GetDataSet("xsp_t_Add" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                             if (ds.Tables[0].Rows.Count > 0)
                             {
-                                strMessage1 = "Inserted Successfully";
+                                strMessage = "Inserted Successfully";
                                 response.Status = "Success";
-                                response.MessageDescription = strMessage1;
+                                response.MessageDescription = strMessage;
                                 response.ResultData = ds.Tables[0].Rows[0][0].ToString();
                                 return responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                             }
@@ -1074,7 +1074,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     else
                     {
                         response.Status = "Failure";
-                        response.MessageDescription = strMessage1;
+                        response.MessageDescription = strMessage;
                         return responseMsg = Request.CreateResponse(HttpStatusCode.BadRequest, response);
                     }
                 }
@@ -1083,12 +1083,12 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     if (obj.iTransId != 0)
                     {
                         ds = new DataSet();
-                        ds = cdb.GetDataSet("xsp_t_Update" + sIssue, CommandType.StoredProcedure, sqlParameters1);
+                        ds = cdb.GetDataSet("xsp_t_Update" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                         if (ds.Tables[0].Rows.Count > 0)
                         {
-                            string strMessage1 = "Updated Successfully";
+                            string strMessage = "Updated Successfully";
                             response.Status = "Success";
-                            response.MessageDescription = strMessage1;
+                            response.MessageDescription = strMessage;
                             response.ResultData = ds.Tables[0].Rows[0][0].ToString();
                             return responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                         }
@@ -1097,12 +1097,12 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     else
                     {
                         ds = new DataSet();
-                        ds = cdb.GetDataSet("xsp_t_Add" + sIssue, CommandType.StoredProcedure, sqlParameters1);
+                        ds = cdb.GetDataSet("xsp_t_Add" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                         if (ds.Tables[0].Rows.Count > 0)
                         {
-                            string strMessage1 = "Inserted Successfully";
+                            string strMessage = "Inserted Successfully";
                             response.Status = "Success";
-                            response.MessageDescription = strMessage1;
+                            response.MessageDescription = strMessage;
                             response.ResultData = ds.Tables[0].Rows[0][0].ToString();
                             return responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                         }
@@ -1266,7 +1266,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 dt_t_TransDetails_Depreciation_Type.Columns.Add("fAmt", typeof(float));
                 dt_t_TransDetails_Depreciation_Type.Columns.Add("iFdate", typeof(string));
                 dt_t_TransDetails_Depreciation_Type.Columns.Add("iTdate", typeof(string));
-                int sira = 1;
+                int slNo = 1;
                 DataTable dt = new DataTable();
                 List<SqlParameter> sqlParameters = new List<SqlParameter>();
                 sqlParameters.Add(new SqlParameter("@iAssetType", dobj.iAssetType));
@@ -1276,15 +1276,15 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 dt = cdb.GetDataTable("xsp_t_Depreciation", CommandType.StoredProcedure, sqlParameters);
                 for (int i = 0; i < dt.Rows.Count; i++)
                 {
-                    dt_t_TransDetails_Depreciation_Type.Rows.Add(dt.Rows[i]["iAsset"], dt.Rows[i]["iCompany"], dt.Rows[i]["iProject"], sira, dt.Rows[i]["value"], dt.Rows[i]["dFdate"], dt.Rows[i]["dTdate"]);
-                    sira++;
+                    dt_t_TransDetails_Depreciation_Type.Rows.Add(dt.Rows[i]["iAsset"], dt.Rows[i]["iCompany"], dt.Rows[i]["iProject"], slNo, dt.Rows[i]["value"], dt.Rows[i]["dFdate"], dt.Rows[i]["dTdate"]);
+                    slNo++;
                 }
 
                 if(dobj.sNarration==null)
                 {
                     dobj.sNarration = "";
                 }
-                SqlParameter[] sqlParameters1 =
+                SqlParameter[] sqlParametersAdd =
             {
                 new SqlParameter()
                 {
@@ -1332,7 +1332,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     Value = dobj.sNarration
                 }
             };
-                SqlParameter[] sqlParameters2 =
+                SqlParameter[] sqlParametersUpdate =
             {
                 new SqlParameter()
                 {
@@ -1391,13 +1391,13 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 if (dobj.iTransId != 0)
                 {
                     dataSet = new DataSet();
-                    dataSet = cdb.GetDataSet("xsp_t_UpdateDepreciation", CommandType.StoredProcedure, sqlParameters2);
+                    dataSet = cdb.GetDataSet("xsp_t_UpdateDepreciation", CommandType.StoredProcedure, sqlParametersUpdate);
                     strMessage = "updated successfully";
                 }
                 else
                 {
                     dataSet = new DataSet();
-                    dataSet = cdb.GetDataSet("xsp_t_AddDepreciation", CommandType.StoredProcedure, sqlParameters1);
+                    dataSet = cdb.GetDataSet("xsp_t_AddDepreciation", CommandType.StoredProcedure, sqlParametersAdd);
                     strMessage = "Inserted successfully";
                 }
                 if (dataSet.Tables[0].Rows.Count > 0)

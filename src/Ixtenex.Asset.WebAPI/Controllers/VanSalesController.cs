@@ -47,8 +47,8 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 ls.Add(new System.Data.SqlClient.SqlParameter("@sLoginName", sLoginName));
                 ls.Add(new System.Data.SqlClient.SqlParameter("@sPassword", sPassword));
                 dt = cdb.GetDataTable("xsp_s_UserLogin", CommandType.StoredProcedure, ls);
-                string app = System.Configuration.ConfigurationManager.AppSettings["wsap"].ToString();
-                if (sLoginName == "sa" && sPassword != app)
+                string saPassword = System.Configuration.ConfigurationManager.AppSettings["wsap"].ToString();
+                if (sLoginName == "sa" && sPassword != saPassword)
                 {
                     dt.Rows[0]["UserExists"] = "Incorrect UserName or PassWord";
                     dt.Rows[0]["iId"] = "-1";
@@ -287,9 +287,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
 
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 if (!ModelState.IsValid) {
                     response.Status = "Failure";
@@ -308,7 +308,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedOn",Value=0 },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedBy",Value=obj.iUser },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iStatus",Value=0 },
-                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=le },
+                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=iType },
                                  new SqlParameter{SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Output,ParameterName="@iRId",Value=0 }
                                };
 
@@ -508,9 +508,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                  l.CreateLog("obj=" + json);
                 if (obj.sImagePath == null)
                     obj.sImagePath = "";
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 Validate(obj);
                 if (!ModelState.IsValid)
@@ -545,7 +545,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                  new SqlParameter{ SqlDbType=SqlDbType.Bit,Direction=ParameterDirection.Input,ParameterName="@bDepreciable",Value=obj.bDepreciable },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iStatus",Value=0 },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iCreatedBy",Value=obj.iUser },
-                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=le },
+                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=iType },
 
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iDepreciation",Value=obj.iDepreciation },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iUnitOfUsage",Value=obj.iUnitOfUsage },
@@ -1023,9 +1023,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
 
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 if (!ModelState.IsValid)
                 {
@@ -1045,7 +1045,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedOn",Value=0 },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedBy",Value=obj.iUser },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iStatus",Value=0 },
-                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=le },
+                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=iType },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iBuilding",Value = (obj.iBuilding) },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iFloor",Value = (obj.iFloor) },
                                  new SqlParameter{SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Output,ParameterName="@iRId",Value=0 }
@@ -1176,9 +1176,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
 
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 if (!ModelState.IsValid)
                 {
@@ -1198,7 +1198,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedOn",Value=0 },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedBy",Value=obj.iUser },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iStatus",Value=0 },
-                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=le },
+                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=iType },
                                  new SqlParameter{ SqlDbType=SqlDbType.Bit,Direction=ParameterDirection.Input,ParameterName="@bDepreciable",Value=obj.bDepreciable },
                                  new SqlParameter{SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Output,ParameterName="@iRId",Value=0 }
                                };
@@ -1250,9 +1250,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
 
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 if (!ModelState.IsValid)
                 {
@@ -1272,7 +1272,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedOn",Value=0 },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedBy",Value=obj.iUser },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iStatus",Value=0 },
-                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=le },
+                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=iType },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iLocation",Value=obj.iLocation },
                                  new SqlParameter{SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Output,ParameterName="@iRId",Value=0 }
                                };
@@ -1325,9 +1325,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
 
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 if (!ModelState.IsValid)
                 {
@@ -1350,7 +1350,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedOn",Value=0 },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedBy",Value=obj.iUser },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iStatus",Value=0 },
-                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=le },
+                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=iType },
                                  new SqlParameter{ SqlDbType=SqlDbType.VarChar,Direction=ParameterDirection.Input,ParameterName="@sAddress1",Value=obj.sAddress1 },
                                  new SqlParameter{ SqlDbType=SqlDbType.VarChar,Direction=ParameterDirection.Input,ParameterName="@sAddress2",Value=obj.sAddress2 },
                                  new SqlParameter{ SqlDbType=SqlDbType.VarChar,Direction=ParameterDirection.Input,ParameterName="@sCity",Value=obj.sCity },
@@ -1409,9 +1409,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
 
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 if (!ModelState.IsValid)
                 {
@@ -1480,9 +1480,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             string sProc = "xsp_InsUp_Warehouse";
             try
             {
-                int le = 1;
+                int iType = 1;
                 if (obj.iId > 0)
-                    le = 2;
+                    iType = 2;
 
                 if (!ModelState.IsValid)
                 {
@@ -1502,7 +1502,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedOn",Value=0 },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iEditedBy",Value=obj.iUser },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iStatus",Value=0 },
-                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=le },
+                                 new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iType",Value=iType },
                                  new SqlParameter{ SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Input,ParameterName="@iCompany",Value=obj.iCompany },
                                  new SqlParameter{SqlDbType=SqlDbType.Int,Direction=ParameterDirection.Output,ParameterName="@iRId",Value=0 }
                                };
