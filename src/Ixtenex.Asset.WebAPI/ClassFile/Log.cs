@@ -38,7 +38,7 @@ namespace Ixtenex.Asset.WebAPI.General
         {
             try
             {
-                string logpath = ConfigurationManager.AppSettings["logpath"].ToString();
+                string logpath = ConfigurationManager.AppSettings["logpath"];
 
                 if (!Directory.Exists(logpath))
                 {
@@ -70,7 +70,7 @@ namespace Ixtenex.Asset.WebAPI.General
         {
             try
             {
-                string LogPath = string.Empty, Logfile = string.Empty;
+                string LogPath = string.Empty;
                 if (iType == 1)
                 {
                     LogPath = CreateDirectory() + "\\" + "Ixtenex_API_Audit_" + fileName + ".log";

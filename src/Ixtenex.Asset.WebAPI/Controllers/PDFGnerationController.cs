@@ -23,7 +23,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             PdfWriter writer = new PdfWriter(ms);
             PdfDocument pdfDoc = new PdfDocument(writer);
             Document doc = new Document(pdfDoc, iText.Kernel.Geom.PageSize.A4);
-            string errr = "";
             try
             {
                 doc.SetMargins(165, 35, 70, 35);
@@ -32,8 +31,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 iText.Layout.Element.Image logoImage = new iText.Layout.Element.Image(iText.IO.Image.ImageDataFactory.Create(_addressImagepath));
                 logoImage.SetWidth(50);
 
-                int tId = Convert.ToInt16(Session["tId"]);
-                int Id = Convert.ToInt32(Session["Id"]);
                 DataTable dt = new DataTable();
                 System.Collections.Generic.List<System.Data.SqlClient.SqlParameter> arr = new System.Collections.Generic.List<System.Data.SqlClient.SqlParameter>();
                 arr.Add(new System.Data.SqlClient.SqlParameter("@tId", iTransId));
@@ -62,7 +59,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     table.AddHeaderCell(cell.AddStyle(style));
                     cell = new Cell().Add(new Paragraph("PoNo"));
                     table.AddHeaderCell(cell.AddStyle(style));
-                    DataTable dt1 = new DataTable();
                     System.Collections.Generic.List<System.Data.SqlClient.SqlParameter> arrBody = new System.Collections.Generic.List<System.Data.SqlClient.SqlParameter>();
                     arrBody.Add(new System.Data.SqlClient.SqlParameter("@tId", iTransId));
                     dt = cdb.GetDataTable("xsp_Rp_GettransReceiptBody", System.Data.CommandType.StoredProcedure, arrBody);
@@ -125,7 +121,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             }
             catch (Exception ex)
             {
-                errr = ex.ToString();
                 var Action = this.ControllerContext.RouteData.Values["action"].ToString();
                 l.CreateLog(this.GetType().Name + "\n " + Action + "\n" + ex.ToString());
 

@@ -126,7 +126,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 string sProcedure = "xsp_R_Get" + c.MastersName(iMaster) + "Report";
 
                 DataTable dtData = new DataTable();
-                List<SqlParameter> parameterList = new List<SqlParameter>();
                 dtData = cdb.GetDataTable(sProcedure, CommandType.StoredProcedure, null);
                 if (dtData.Rows.Count > 0)
                 {
@@ -293,10 +292,8 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     dtData.Columns.Cast<DataColumn>()
                    .Where(column => column.ColumnName.StartsWith("s") || column.ColumnName.StartsWith("i")).ToList()
                    .ForEach(column => column.ColumnName = column.ColumnName.Substring(1));
-                    DataColumn closingBalanceColumn = dtData.Columns["closing"];
-                    closingBalanceColumn.ColumnName = "Closing";
-                    DataColumn depreciationBalanceColumn = dtData.Columns["depreciationBalance"];
-                    depreciationBalanceColumn.ColumnName = "DepreciationBalance";
+                    dtData.Columns["closing"].ColumnName = "Closing";
+                    dtData.Columns["depreciationBalance"].ColumnName = "DepreciationBalance";
                     response.Status = "Success";
                     response.MessageDescription = "";
                     response.ResultData = JsonConvert.SerializeObject(dtData);
@@ -355,8 +352,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                    .ForEach(column => column.ColumnName = column.ColumnName.Substring(1));
                     if (iMenu == 54)
                     {
-                        DataColumn docDateColumn = dtData.Columns["docDate"];
-                        docDateColumn.ColumnName = "DocDate";
+                        dtData.Columns["docDate"].ColumnName = "DocDate";
                     }
                     response.Status = "Success";
                     response.MessageDescription = "";

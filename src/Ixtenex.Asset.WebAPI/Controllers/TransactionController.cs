@@ -306,14 +306,12 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 dttBody = cdb.GetDataTable(_sqlCommandDetails, CommandType.StoredProcedure, sqlParametersDetails);
                 if (dttBody.Columns.Contains("dFdate"))
                 {
-                    DataColumn Col = dttBody.Columns["dFdate"];
-                    Col.ColumnName = "FromDate";
+                    dttBody.Columns["dFdate"].ColumnName = "FromDate";
 
                 }
                 if (dttBody.Columns.Contains("dTdate"))
                 {
-                    DataColumn Col = dttBody.Columns["dTdate"];
-                    Col.ColumnName = "ToDate";
+                    dttBody.Columns["dTdate"].ColumnName = "ToDate";
 
                 }
                 DataSet ds = new DataSet();
@@ -898,37 +896,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 }
                 ,
             };
-                SqlParameter[] _SQLParameter =
-                {
-                    new SqlParameter()
-                    {
-                        SqlDbType = SqlDbType.Structured,
-                        Direction = ParameterDirection.Input,
-                        ParameterName = "@t_t_TransDetails_Type",
-                        TypeName = "[dbo].[t_t_TransDetails_Type]",
-                        Value = dt_t_TransDetails_Type
-                    },
-                    new SqlParameter()
-                    {
-                        SqlDbType = SqlDbType.Structured,
-                        Direction = ParameterDirection.Input,
-                        ParameterName = "@t_t_TransInv_Type",
-                        TypeName = "[dbo].[t_t_TransInv_Type]",
-                        Value = dt_t_TransInv_Type
-                    },
-                    new SqlParameter {
-                        SqlDbType = SqlDbType.Int,
-                        Direction = ParameterDirection.Input,
-                        ParameterName = "@iTransId",
-                        Value = obj.iTransId
-                    },
-                    new SqlParameter {
-                        SqlDbType = SqlDbType.Int,
-                        Direction = ParameterDirection.Input,
-                        ParameterName = "@iDocType",
-                        Value = obj.iDocType
-                    }
-                };
                 SqlParameter[] sqlParametersSave =
             {
                 new SqlParameter()
@@ -1012,17 +979,14 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     {
                         if (obj.iTransId != 0)
                         {
-                            ds = new DataSet();
                             ds = cdb.GetDataSet("xsp_t_Transaction_Save_Check", CommandType.StoredProcedure, sqlParametersTransChk);
                             strMessage = "Voucher have another transaction!!";
                             if (ds.Tables[0].Rows.Count == 0)
                             {
-                                ds = new DataSet();
                                 ds = cdb.GetDataSet("xsp_t_Depreciation_Posting_Save_Check", CommandType.StoredProcedure, sqlParametersDeprChk);
                                 strMessage = "Voucher have another transaction!!";
                                 if (ds.Tables[0].Rows.Count == 0)
                                 {
-                                    ds = new DataSet();
                                     ds = cdb.GetDataSet("xsp_t_Update" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                                     if (ds.Tables[0].Rows.Count > 0)
                                     {
@@ -1058,7 +1022,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         }
                         else
                         {
-                            ds = new DataSet();
                             ds = cdb.GetDataSet("xsp_t_Add" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                             if (ds.Tables[0].Rows.Count > 0)
                             {
@@ -1082,7 +1045,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 {
                     if (obj.iTransId != 0)
                     {
-                        ds = new DataSet();
                         ds = cdb.GetDataSet("xsp_t_Update" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                         if (ds.Tables[0].Rows.Count > 0)
                         {
@@ -1096,7 +1058,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                     }
                     else
                     {
-                        ds = new DataSet();
                         ds = cdb.GetDataSet("xsp_t_Add" + sIssue, CommandType.StoredProcedure, sqlParametersSave);
                         if (ds.Tables[0].Rows.Count > 0)
                         {
@@ -1221,12 +1182,9 @@ namespace Ixtenex.Asset.WebAPI.Controllers
 
                 if (dtt.Rows.Count > 0)
                 {
-                    DataColumn Col = dtt.Columns["dFdate"];
-                    Col.ColumnName = "FromDate";
-                    DataColumn Col1 = dtt.Columns["dTdate"];
-                    Col1.ColumnName = "ToDate";
-                    DataColumn Col2 = dtt.Columns["value"];
-                    Col2.ColumnName = "Value";
+                    dtt.Columns["dFdate"].ColumnName = "FromDate";
+                    dtt.Columns["dTdate"].ColumnName = "ToDate";
+                    dtt.Columns["value"].ColumnName = "Value";
                     response.Status = "Success";
                     response.MessageDescription = "";
                     response.ResultData = JsonConvert.SerializeObject(dtt);
@@ -1390,13 +1348,11 @@ namespace Ixtenex.Asset.WebAPI.Controllers
 
                 if (dobj.iTransId != 0)
                 {
-                    dataSet = new DataSet();
                     dataSet = cdb.GetDataSet("xsp_t_UpdateDepreciation", CommandType.StoredProcedure, sqlParametersUpdate);
                     strMessage = "updated successfully";
                 }
                 else
                 {
-                    dataSet = new DataSet();
                     dataSet = cdb.GetDataSet("xsp_t_AddDepreciation", CommandType.StoredProcedure, sqlParametersAdd);
                     strMessage = "Inserted successfully";
                 }
@@ -1521,7 +1477,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                
             };
                 DataSet dataSet = new DataSet();
-                dataSet = new DataSet();
                 dataSet = cdb.GetDataSet("xsp_t_InUpDisposalAsset", CommandType.StoredProcedure, sqlParameters);
 
                 String strMessage = "";

@@ -47,7 +47,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                 ls.Add(new System.Data.SqlClient.SqlParameter("@sLoginName", sLoginName));
                 ls.Add(new System.Data.SqlClient.SqlParameter("@sPassword", sPassword));
                 dt = cdb.GetDataTable("xsp_s_UserLogin", CommandType.StoredProcedure, ls);
-                string saPassword = System.Configuration.ConfigurationManager.AppSettings["wsap"].ToString();
+                string saPassword = System.Configuration.ConfigurationManager.AppSettings["wsap"];
                 if (sLoginName == "sa" && sPassword != saPassword)
                 {
                     dt.Rows[0]["UserExists"] = "Incorrect UserName or PassWord";
@@ -325,7 +325,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
@@ -476,7 +476,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             try
             {
                 var httpRequest = HttpContext.Current.Request;
-                string path = ConfigurationManager.AppSettings["Imgpath"].ToString()+ "Asset/";
+                string path = ConfigurationManager.AppSettings["Imgpath"]+ "Asset/";
                 if (httpRequest.Files.Count > 0)
                 {
                     if (!Directory.Exists(path))
@@ -587,7 +587,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
@@ -596,7 +596,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Code Already Exist";
                     response.Status = "Failure";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
 
@@ -1064,7 +1064,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
@@ -1216,7 +1216,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
@@ -1290,7 +1290,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
@@ -1375,7 +1375,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
@@ -1408,10 +1408,6 @@ namespace Ixtenex.Asset.WebAPI.Controllers
             string sProc = "xsp_InsUp_Project";
             try
             {
-
-                int iType = 1;
-                if (obj.iId > 0)
-                    iType = 2;
 
                 if (!ModelState.IsValid)
                 {
@@ -1447,7 +1443,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
@@ -1520,7 +1516,7 @@ namespace Ixtenex.Asset.WebAPI.Controllers
                         s = "Updated successfully";
                     response.Status = "Success";
                     response.MessageDescription = s;
-                    response.ResultData = ir.ToString(); ;
+                    response.ResultData = ir.ToString();
                     responseMsg = Request.CreateResponse(HttpStatusCode.OK, response);
                 }
                 else
