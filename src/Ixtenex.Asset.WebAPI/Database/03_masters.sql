@@ -27,7 +27,7 @@ CREATE OR REPLACE FUNCTION xfn_Match(nm VARCHAR(200), cd VARCHAR(100), txt VARCH
   RETURN COALESCE(txt, '') = '' OR (COALESCE(mode, 0) <> 2 AND nm LIKE CONCAT('%', txt, '%'))
     OR (COALESCE(mode, 0) <> 1 AND cd LIKE CONCAT('%', txt, '%'))$$
 
--- ---------- 4.1 generic families ----------
+-- ---------- each master: summary, details, save and delete ----------
 -- Summaries (GetMasterSummary drops the first letter of every column name).
 CREATE OR REPLACE PROCEDURE xsp_view_FixedAsset() SELECT a.iId, a.sName, a.sCode, a.sAltName, a.sBarcode, c.sName AS sAssetType,
   o.sName AS sCompany, w.sName AS sWarehouse, a.dPurchaseDate, a.fPurchaseValue, a.fQty, a.bDepreciable
@@ -275,7 +275,7 @@ CREATE OR REPLACE PROCEDURE xsp_Web_delete_AssetSubCategory(iId VARCHAR(4000), O
   DELETE m FROM m_AssetSubCategory m WHERE iRId > 0 AND FIND_IN_SET(m.iId, iId);
 END$$
 
--- ---------- 4.3 lookup lists (@Condition search text, @iType search mode as in xfn_Match) ----------
+-- ---------- lookup lists (@Condition search text, @iType search mode as in xfn_Match) ----------
 CREATE OR REPLACE PROCEDURE xsp_view_AssetAc(`Condition` VARCHAR(200), iType INT) SELECT m.iId, m.sName, m.sCode FROM m_Account m
   WHERE m.iAcType = 2 AND xfn_Match(m.sName, m.sCode, `Condition`, iType) ORDER BY m.sName$$
 CREATE OR REPLACE PROCEDURE xsp_view_AccumDeprAc(`Condition` VARCHAR(200), iType INT) SELECT m.iId, m.sName, m.sCode FROM m_Account m
